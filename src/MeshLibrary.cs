@@ -158,12 +158,10 @@ public class MeshLibrary : MonoBehaviour
     {
         StatusBar.PushMessage("Importing Mesh");
         StatusBar.SetProgress(0.1f);
-        // The reader turns the file into GameObjects. Only the first one's mesh is kept, so this
-        // loop runs once.
-        var objList = ObjReader.use.ConvertFile(path, false);
+        // The importer reads the file into one mesh, so this loop runs once.
+        var mesh = ObjFileImporter.ReadFile(path);
         for (int i = 0; i < 1; i++)
         {
-            var mesh = objList[i].GetComponent<MeshFilter>().sharedMesh;
             // For example, "C:/m/rock.obj" gives "rock".
             mesh.name = Path.GetFileNameWithoutExtension(path);
 
@@ -190,9 +188,6 @@ public class MeshLibrary : MonoBehaviour
             }
         }
 
-        // The temporary objects are destroyed, but their shared mesh is not, so the asset keeps
-        // it.
-        for (int i = 0; i < objList.Length; i++) { GameObject.Destroy(objList[i]); }
         StatusBar.SetProgress(1.0f);
     }
 

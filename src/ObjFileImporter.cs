@@ -1,9 +1,10 @@
 /*
  * Reads a Wavefront OBJ text file line by line and sorts its position (v), texture coordinate
  * (vt), normal (vn) and face (f) records into lists, then creates a Mesh. Face records keep the
- * index numbers exactly as written in the file. The position and normal arrays given to the mesh
- * are sized by the larger of the two parsed counts, and the mesh's bounds are recalculated before
- * it is returned.
+ * index numbers exactly as written in the file. Each face point puts its position, normal and uv
+ * at its vertex's index, and polygons are fanned into triangles. The position, normal and uv
+ * arrays given to the mesh are sized by the larger of the position and normal counts, and the
+ * mesh's bounds are recalculated before it is returned.
  */
 using System;
 using System.IO;
@@ -15,7 +16,7 @@ public class ObjFileImporter
 {
 	/// <summary>
 	/// Parses a file at the specified path.
-	/// Returns a mesh built from the parsed vertices and normals.
+	/// Returns a mesh built from the parsed vertices, normals, uvs and faces.
 	/// </summary>
 	public static Mesh ReadFile (string path)
 	{
@@ -86,19 +87,29 @@ public class ObjFileImporter
 		int max = Math.Max (vertices.Count, normals.Count);
 		var vertexArray = new Vector3[max];
 		var normalsArray = new Vector3[max];
-		var uvArray = new Vector3[max];
-		int[] triArray = new int[max];
+		var uvArray = new Vector2[max];
+		var triArray = new List<int> ();
 		
-		int j = 0;
 		foreach (var f in faces) {
 			
 			for (int i = 0; i < f.points.Length; ++i) {
+				int v = f.points [i].vertex - 1;
+				vertexArray [v] = vertices [v];
+				if (f.points [i].normal > 0)
+					normalsArray [v] = normals [f.points [i].normal - 1];
+				if (f.points [i].uv > 0)
+					uvArray [v] = uv [f.points [i].uv - 1];
+				// Polygons are fanned from their first point: a quad 1 2 3 4 gives 1 2 3 and 1 3 4.
+				if (i >= 2)
+					triArray.AddRange (new int[] { f.points [0].vertex - 1, f.points [i - 1].vertex - 1, v });
 			}
 		}
 		
 		Mesh m = new Mesh ();
 		m.vertices = vertexArray;
 		m.normals = normalsArray;
+		m.uv = uvArray;
+		m.triangles = triArray.ToArray ();
 		
 		m.Optimize ();
 		m.RecalculateBounds ();

@@ -79,7 +79,7 @@ public class RuntimeSceneCameraController : MonoBehaviour {
 		m_camera.pixelRect = FlowApplication.LayoutManager.CameraViewportRect;
 		m_widgetCamera.pixelRect = FlowApplication.LayoutManager.CameraViewportRect;
 
-		if (!m_controllable || FlowApplication.LayoutManager.ActiveWindow != Windows.Canvas)
+		if (!m_controllable || FlowApplication.LayoutManager.ActiveWindow != LayoutManager.ActiveWindowTypes.Main)
 			return;
 
 		//start translation

@@ -1,0 +1,235 @@
+// Stand-in for UnityEngine's Component, Behaviour, MonoBehaviour (coroutines) and Transform (hierarchy and world transforms).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_gameObject;
+
+		public GameObject gameObject { get { return m_gameObject; } }
+		public Transform transform { get { return (object)m_gameObject == null ? null : m_gameObject.transform; } }
+		public override string name {
+			get { return (object)m_gameObject == null ? base.name : m_gameObject.name; }
+			set { if ((object)m_gameObject != null) m_gameObject.name = value; else base.name = value; }
+		}
+		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+		public bool CompareTag(string t) { return m_gameObject.tag == t; }
+
+		public Renderer renderer { get { return m_gameObject.renderer; } }
+		public Collider collider { get { return m_gameObject.collider; } }
+		public Camera camera { get { return m_gameObject.camera; } }
+
+		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
+		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
+		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
+		public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
+		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
+
+		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
+		public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
+		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
+
+		// Called once right after AddComponent attached the component, before Awake.
+		internal virtual void OnAttachedInternal() { }
+	}
+
+	public class Behaviour : Component
+	{
+		bool m_enabled = true;
+		public bool enabled {
+			get { return m_enabled; }
+			set {
+				if (m_enabled == value) return;
+				m_enabled = value;
+				if (!m_destroyed && (object)m_gameObject != null) Engine.RefreshActivation(this);
+			}
+		}
+	}
+
+	public class YieldInstruction { }
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float m_seconds;
+		public WaitForSeconds(float seconds) { m_seconds = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour m_owner;
+		internal IEnumerator m_routine;
+		internal bool m_done;
+		internal int m_resumeFrame;
+		internal float m_resumeTime = float.NegativeInfinity;
+		internal Coroutine m_waitFor;
+		internal Coroutine() { }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_awoken;
+		internal bool m_live;
+		internal bool m_started;
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (m_destroyed || !gameObject.activeInHierarchy) {
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return new Coroutine { m_done = true };
+			}
+			return Engine.StartCoroutine(this, routine);
+		}
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
+		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
+
+		public void Invoke(string methodName, float time) { Engine.StartCoroutine(this, InvokeLater(methodName, time)); }
+		IEnumerator InvokeLater(string methodName, float time)
+		{
+			if (time > 0f) yield return new WaitForSeconds(time);
+			MessageDispatch.Call(this, methodName);
+		}
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		Vector3 m_localPosition = Vector3.zero;
+		Quaternion m_localRotation = Quaternion.identity;
+		Vector3 m_localScale = Vector3.one;
+		Transform m_parent;
+		internal readonly List<Transform> m_children = new List<Transform>();
+
+		internal Transform() { }
+
+		public Transform parent {
+			get { return m_parent; }
+			set { SetParent(value, true); }
+		}
+
+		public void SetParent(Transform newParent) { SetParent(newParent, true); }
+		public void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			if ((object)newParent != null && newParent.m_destroyed) newParent = null;
+			if (ReferenceEquals(newParent, m_parent)) return;
+			for (Transform t = newParent; (object)t != null; t = t.m_parent)
+				if (ReferenceEquals(t, this)) { Debug.LogError("Can't make a transform its own descendant."); return; }
+			Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
+			if ((object)m_parent != null) m_parent.m_children.Remove(this);
+			m_parent = newParent;
+			if ((object)m_parent != null) m_parent.m_children.Add(this);
+			if (worldPositionStays) {
+				position = wp;
+				rotation = wr;
+				if ((object)m_parent != null) {
+					Vector3 ps = m_parent.lossyScale;
+					m_localScale = new Vector3(SafeDiv(ws.x, ps.x), SafeDiv(ws.y, ps.y), SafeDiv(ws.z, ps.z));
+				} else {
+					m_localScale = ws;
+				}
+			}
+			if ((object)m_gameObject != null) Engine.RefreshActivation(m_gameObject);
+		}
+
+		static float SafeDiv(float a, float b) { return b == 0f ? 0f : a / b; }
+
+		public Transform root {
+			get { Transform t = this; while ((object)t.m_parent != null) t = t.m_parent; return t; }
+		}
+		public int childCount { get { return m_children.Count; } }
+		public Transform GetChild(int index) { return m_children[index]; }
+		public Transform Find(string name)
+		{
+			foreach (Transform c in m_children) if (c.name == name) return c;
+			return null;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform t = this; (object)t != null; t = t.m_parent) if (ReferenceEquals(t, parent)) return true;
+			return false;
+		}
+		public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.SetParent(null, true); }
+		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
+
+		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
+		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
+
+		public Vector3 position {
+			get { return (object)m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
+			set { m_localPosition = (object)m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation {
+			get { return (object)m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+			set { m_localRotation = (object)m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale {
+			get { return (object)m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
+		}
+
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+
+		public Matrix4x4 localToWorldMatrix {
+			get {
+				Matrix4x4 local = Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale);
+				return (object)m_parent == null ? local : m_parent.localToWorldMatrix * local;
+			}
+		}
+		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+
+		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
+		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+		public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
+		public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
+
+		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
+			else rotation = q * rotation;
+		}
+		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
+		public void Rotate(Vector3 eulerAngles, Space relativeTo)
+		{
+			Quaternion q = Quaternion.Euler(eulerAngles);
+			if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
+			else rotation = rotation * (Quaternion.Inverse(rotation) * q * rotation);
+		}
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
+		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
+
+		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+		public void Translate(Vector3 translation, Space relativeTo)
+		{
+			if (relativeTo == Space.World) position += translation;
+			else position += TransformDirection(translation);
+		}
+		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 d = worldPosition - position;
+			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp);
+		}
+	}
+}
