@@ -128,7 +128,7 @@ public class Commands
 			offset = 0;
 		}
 		List<DrawnControl> controls = Host.DrawnControls.ToList();
-		int index = controls.FindIndex(c => c.Text == text);
+		int index = controls.FindIndex(c => c.Text != null && c.Text.Trim() == text);
 		if (index < 0 || index + offset >= controls.Count) {
 			throw new InvalidOperationException("no control \"" + text + "\" on screen");
 		}

@@ -272,7 +272,7 @@ public class TextureBrowser : MonoBehaviour
 			GUIStyle buttonStyle							= m_selectedTextureIndex == i ? m_thumbnailStyleSelected : m_thumbnailStyle;
 
 			GUI.Box(buttonRect, string.Empty, buttonStyle);
-			Texture2D tex									= textures[i].IsRaw ? textures[i].PreviewTexture : textures[i].Texture;
+			Texture tex										= textures[i].IsRaw ? textures[i].PreviewTexture : textures[i].Texture;
 
 			if (tex != null)
 			{

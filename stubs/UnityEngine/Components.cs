@@ -70,6 +70,7 @@ namespace UnityEngine
 		internal int m_resumeFrame;
 		internal float m_resumeTime = float.NegativeInfinity;
 		internal Coroutine m_waitFor;
+		internal bool m_endOfFrame;
 		internal Coroutine() { }
 	}
 
@@ -91,13 +92,6 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
-
-		public void Invoke(string methodName, float time) { Engine.StartCoroutine(this, InvokeLater(methodName, time)); }
-		IEnumerator InvokeLater(string methodName, float time)
-		{
-			if (time > 0f) yield return new WaitForSeconds(time);
-			MessageDispatch.Call(this, methodName);
-		}
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -148,10 +142,17 @@ namespace UnityEngine
 		}
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
+		// A child by name, or a path of names separated by '/'.
 		public Transform Find(string name)
 		{
-			foreach (Transform c in m_children) if (c.name == name) return c;
-			return null;
+			Transform t = this;
+			foreach (string part in name.Split('/')) {
+				Transform next = null;
+				foreach (Transform c in t.m_children) if (c.name == part) { next = c; break; }
+				if ((object)next == null) return null;
+				t = next;
+			}
+			return t;
 		}
 		public Transform FindChild(string name) { return Find(name); }
 		public bool IsChildOf(Transform parent)
@@ -190,6 +191,16 @@ namespace UnityEngine
 				return (object)m_parent == null ? local : m_parent.localToWorldMatrix * local;
 			}
 		}
+		// localToWorldMatrix with every zero scale replaced by a tiny one, so that it can be inverted
+		// (a flat object still gets hit by rays).
+		internal Matrix4x4 InvertibleLocalToWorld {
+			get {
+				Vector3 s = new Vector3(NonZero(m_localScale.x), NonZero(m_localScale.y), NonZero(m_localScale.z));
+				Matrix4x4 local = Matrix4x4.TRS(m_localPosition, m_localRotation, s);
+				return (object)m_parent == null ? local : m_parent.InvertibleLocalToWorld * local;
+			}
+		}
+		static float NonZero(float f) { return Mathf.Abs(f) < 1e-6f ? (f < 0f ? -1e-6f : 1e-6f) : f; }
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }

@@ -6,13 +6,13 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int s_nextInstanceId = 1;
+		static int s_nextInstanceId;
 
 		internal bool m_destroyed;
 		readonly int m_instanceId;
 		string m_name = "";
 
-		public Object() { m_instanceId = s_nextInstanceId++; }
+		public Object() { m_instanceId = System.Threading.Interlocked.Increment(ref s_nextInstanceId); }
 
 		public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
