@@ -138,6 +138,7 @@ public class Commands
 
 	public void Click(Vector2 position)
 	{
+		ReleaseModifiers();
 		// A second click at the same point soon after the first counts as a double click.
 		m_clickCount = position == m_lastClickPosition && Time.frameCount - m_lastClickFrame < 30 ? m_clickCount + 1 : 1;
 		m_mouse = position;
@@ -153,6 +154,7 @@ public class Commands
 	/// <summary>"ctrl+shift+s": the keys go down together for a frame, then up.</summary>
 	public void Key(string keys)
 	{
+		ReleaseModifiers();
 		List<KeyCode> codes = keys.Split('+').Select(KeyFromName).ToList();
 		foreach (KeyCode code in codes) {
 			Host.QueueInput(new HostInput { type = HostInputType.KeyDown, position = m_mouse, keyCode = code });
@@ -176,6 +178,15 @@ public class Commands
 		}
 		if (name.Length == 1 && char.IsDigit(name[0])) return (KeyCode)Enum.Parse(typeof(KeyCode), "Alpha" + name);
 		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+	}
+
+	/// <summary>Lets go of the modifiers that the last mouse event held: a click or a key comes without them.</summary>
+	private void ReleaseModifiers()
+	{
+		foreach (KeyCode code in m_heldModifiers) {
+			Host.QueueInput(new HostInput { type = HostInputType.KeyUp, position = m_mouse, keyCode = code });
+		}
+		m_heldModifiers.Clear();
 	}
 
 	/// <summary>"mouse down|move|up X Y [left|right|middle] [alt|shift|ctrl]": one mouse event.</summary>

@@ -82,7 +82,7 @@ public class Inspector : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(0))
 		{
-			if (!FlowApplication.LayoutManager.InspectorPosition.Contains(Input.mousePosition))
+			if (!FlowApplication.LayoutManager.InspectorPosition.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)))
 			{
 				editingControl = -1;
 				editingTempValue = string.Empty;

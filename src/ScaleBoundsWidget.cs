@@ -30,9 +30,9 @@ public class ScaleBoundsWidget : Widget {
 		base.StartTransform();
 		m_localScale = Vector3.one;
 		SelectableObject[] editedObjects = RuntimeObjectSelection.SelectedObjects;
-		Vector3[] previousScales = new Vector3[editedObjects.Length];
-		for(int i = 0;i<previousScales.Length;i++) { previousScales[i] = editedObjects[i].transform.localScale; }
-		UndoManager.PushUndo(new UndoCommand(() => { for(int i = 0;i<previousScales.Length;i++) { editedObjects[i].transform.localScale = previousScales[i]; } },"Scale Bounds"));
+		SerializableObjectData[] previousStates = new SerializableObjectData[editedObjects.Length];
+		for(int i = 0;i<previousStates.Length;i++) { previousStates[i] = editedObjects[i].GetComponent<SerializableObject>().GetSerializedData(); }
+		UndoManager.PushUndo(new UndoCommand(() => { for(int i = 0;i<previousStates.Length;i++) { editedObjects[i].GetComponent<SerializableObject>().Deserialize(previousStates[i]); } },"Scale Bounds"));
 	}
 
 	protected override void DoTransform() {

@@ -92,9 +92,13 @@ public class TextureLibrary : MonoBehaviour
         Instance.ImportTexture(guid, name, path);
     }
 
+    /// <summary>
+    /// Throws when the import fails, as ReplaceRawTexture and ReimportRaw do: the RAW import dialog
+    /// then stays open with its error.
+    /// </summary>
     public static void ImportRawTextureAtPath(string path, int width, int height, ByteOrder byteOrder)
     {
-        Instance.ImportRawTexture(string.Empty, string.Empty, path, width, height, byteOrder);
+        if (!Instance.ImportRawTexture(string.Empty, string.Empty, path, width, height, byteOrder)) throw new System.IO.InvalidDataException(path);
     }
 
     public static void ImportRawTextureAtPath(string guid, string name, string path, int width, int height, ByteOrder byteOrder)
@@ -391,10 +395,11 @@ public class TextureLibrary : MonoBehaviour
     private void DoReimportAll()
     {  
         // A reimport replaces the entry in the same slot, so the count does not change during the
-        // loop; entries with an empty path are skipped by DoReimport.
+        // loop; entries with an empty path are skipped by DoReimport, raw entries (which need their
+        // size and byte order) here.
         for(int i=0;i<m_loadedTextures.Count;i++)
         {
-            Reimport(m_loadedTextures[i]);
+            if (!m_loadedTextures[i].IsRaw) Reimport(m_loadedTextures[i]);
         }
     }
 
@@ -412,7 +417,7 @@ public class TextureLibrary : MonoBehaviour
         // Reload the texture based on file path (in case we changed it on disk)
         if (asset.FilePath != string.Empty)
         {
-            ImportRawTexture(asset.Guid, asset.Name, asset.FilePath, width, height, byteOrder);
+            if (!ImportRawTexture(asset.Guid, asset.Name, asset.FilePath, width, height, byteOrder)) throw new System.IO.InvalidDataException(asset.FilePath);
         }
     }
 
@@ -425,7 +430,7 @@ public class TextureLibrary : MonoBehaviour
 
     public static void ReplaceRawTexture(TextureAsset asset, string newPath, int newWidth, int newHeight, ByteOrder newByteOrder)
     {
-        Instance.ImportRawTexture(asset.Guid, asset.Name, newPath, newWidth, newHeight, newByteOrder);
+        if (!Instance.ImportRawTexture(asset.Guid, asset.Name, newPath, newWidth, newHeight, newByteOrder)) throw new System.IO.InvalidDataException(newPath);
     }
 
     void OnDestroy()

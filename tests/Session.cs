@@ -25,6 +25,8 @@ public sealed class Session : IDisposable
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + s_server.Port);
 		Folder = folder ?? Directory.CreateTempSubdirectory("flowmap").FullName;
 		Host.Reset();
+		// The undo history is a static of the program: a fresh process starts with none.
+		typeof(UndoManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Host.PlayerPrefsPath = Path.Combine(Folder, "prefs");
 		Commands = new Commands(Output);
 		Commands.Start();

@@ -170,8 +170,13 @@ namespace UnityEngine
 			s_nextControlName = name;
 		}
 
+		/// <summary>True while an OnGUI call runs.</summary>
+		internal static bool InOnGui;
+
 		internal static void FocusControl(string name)
 		{
+			// As in the engine, keyboard focus belongs to the GUI passes: a call from Update has no effect.
+			if (!InOnGui) return;
 			int id;
 			if (!string.IsNullOrEmpty(name) && s_nameToId.TryGetValue(name, out id))
 			{

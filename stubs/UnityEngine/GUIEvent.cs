@@ -72,11 +72,12 @@ namespace UnityEngine
 			type = EventType.Used;
 		}
 
-		/// <summary>Mouse events answer Ignore to every control but the hot one while a control is hot.</summary>
+		/// <summary>As in Unity: while a control is hot, mouse events answer Ignore where the GUI is
+		/// disabled; other controls still see them (a popup list's grid takes the press from its button).</summary>
 		public EventType GetTypeForControl(int controlID)
 		{
 			int hot = GUIUtility.hotControl;
-			if (hot != 0 && hot != controlID && isMouse) return EventType.Ignore;
+			if (hot != 0 && isMouse && !GUI.enabled) return EventType.Ignore;
 			return type;
 		}
 

@@ -204,6 +204,7 @@ namespace UnityEngine
 			s_idBase = idBase;
 			s_idCounter = 0;
 			s_nextControlName = null;
+			InOnGui = true;
 
 			int depth;
 			s_depths.TryGetValue(b, out depth);
@@ -219,6 +220,7 @@ namespace UnityEngine
 		{
 			s_depths[b] = GUI.depth;
 			s_nextControlName = null;
+			InOnGui = false;
 			ResetLayout();
 		}
 
