@@ -80,7 +80,7 @@ public class LicenceAndUpdateTests
 	[Fact]
 	public void AStoredLicenceKeyIsCheckedAtStartAndTheServersRefusalLocksTheProgram()
 	{
-		string folder = Directory.CreateTempSubdirectory("flowmap").FullName;
+		string folder = Session.NewFolder();
 		WritePrefs(folder, ("license_email", "someone@mail.example"), ("license_serial", "1234-5678"), ("license_trial", "false"));
 		using var s = new Session(folder: folder);
 		Assert.Contains("No license found.", s.Texts);

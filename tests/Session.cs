@@ -11,6 +11,7 @@ using Xunit;
 public sealed class Session : IDisposable
 {
 	private static WebServer s_server;
+	private static readonly string s_root = CreateRoot();
 
 	public readonly StringWriter Output = new StringWriter();
 	public readonly Commands Commands;
@@ -23,13 +24,26 @@ public sealed class Session : IDisposable
 		s_server = new WebServer(0, latestVersion);
 		s_server.Start();
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + s_server.Port);
-		Folder = folder ?? Directory.CreateTempSubdirectory("flowmap").FullName;
+		Folder = folder ?? NewFolder();
 		Host.Reset();
 		// The undo history is a static of the program: a fresh process starts with none.
 		typeof(UndoManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Host.PlayerPrefsPath = Path.Combine(Folder, "prefs");
 		Commands = new Commands(Output);
 		Commands.Start();
+	}
+
+	/// <summary>A new folder under the run's temporary root, which goes when the run ends.</summary>
+	public static string NewFolder()
+	{
+		return Directory.CreateDirectory(Path.Combine(s_root, Guid.NewGuid().ToString("N"))).FullName;
+	}
+
+	private static string CreateRoot()
+	{
+		string root = Directory.CreateTempSubdirectory("flowmap-tests").FullName;
+		AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(root, true);
+		return root;
 	}
 
 	/// <summary>A session already past the licence gate on a running trial.</summary>
