@@ -532,6 +532,23 @@ namespace UnityEngine
 		internal static bool DoButton(Rect position, GUIContent content)
 		{
 			if (content == null) content = new GUIContent();
+			return Clicked(position, content, "Button", ImageNote(content));
+		}
+
+		internal static bool DoToggle(Rect position, bool value, GUIContent content)
+		{
+			if (content == null) content = new GUIContent();
+			if (Clicked(position, content, "Toggle", value ? "on" : "off"))
+			{
+				value = !value;
+				GUI.changed = true;
+			}
+			return value;
+		}
+
+		/// <summary>True on the MouseUp over the control that took the MouseDown; records it on Repaint.</summary>
+		private static bool Clicked(Rect position, GUIContent content, string kind, string value)
+		{
 			int id = NextControlId();
 			Event e = Event.current;
 			if (e == null) return false;
@@ -557,48 +574,10 @@ namespace UnityEngine
 					}
 					break;
 				case EventType.Repaint:
-					Record("Button", content.text, ImageNote(content), position, false);
+					Record(kind, content.text, value, position, false);
 					break;
 			}
 			return false;
-		}
-
-		internal static bool DoToggle(Rect position, bool value, GUIContent content)
-		{
-			if (content == null) content = new GUIContent();
-			int id = NextControlId();
-			Event e = Event.current;
-			if (e == null) return value;
-			Tooltip(position, content);
-			switch (e.GetTypeForControl(id))
-			{
-				case EventType.MouseDown:
-					if (GUI.enabled && MouseOver(position))
-					{
-						GUIUtility.hotControl = id;
-						e.Use();
-					}
-					break;
-				case EventType.MouseDrag:
-					if (GUIUtility.hotControl == id) e.Use();
-					break;
-				case EventType.MouseUp:
-					if (GUIUtility.hotControl == id)
-					{
-						GUIUtility.hotControl = 0;
-						e.Use();
-						if (GUI.enabled && MouseOver(position))
-						{
-							value = !value;
-							GUI.changed = true;
-						}
-					}
-					break;
-				case EventType.Repaint:
-					Record("Toggle", content.text, value ? "on" : "off", position, false);
-					break;
-			}
-			return value;
 		}
 
 		internal static string DoTextField(Rect position, string text)
