@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static int height { get { return s_height; } }
 		public static bool fullScreen { get { return s_fullScreen; } set { s_fullScreen = value; } }
 		public static Resolution currentResolution { get { return new Resolution { width = s_width, height = s_height, refreshRate = 60 }; } }
-		public static void SetResolution(int width, int height, bool fullscreen) { SetSize(width, height); s_fullScreen = fullscreen; }
 
 		internal static void SetSize(int w, int h) { s_width = Math.Max(1, w); s_height = Math.Max(1, h); }
 		internal static void ResetState() { s_width = DefaultWidth; s_height = DefaultHeight; s_fullScreen = false; }
@@ -38,14 +37,9 @@ namespace UnityEngine
 		public const float FrameTime = 1f / 60f;
 		static float s_time;
 		static int s_frameCount;
-		static readonly Stopwatch s_clock = Stopwatch.StartNew();
 
 		public static float time { get { return s_time; } }
-		public static float deltaTime { get { return FrameTime; } }
-		public static float smoothDeltaTime { get { return FrameTime; } }
-		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get { return s_frameCount; } }
-		public static float realtimeSinceStartup { get { return (float)s_clock.Elapsed.TotalSeconds; } }
 
 		internal static void AdvanceFrame() { s_frameCount++; s_time = s_frameCount * FrameTime; }
 		internal static void ResetState() { s_time = 0f; s_frameCount = 0; }
@@ -56,16 +50,6 @@ namespace UnityEngine
 		static int s_loadedLevel;
 
 		public static int loadedLevel { get { return s_loadedLevel; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string persistentDataPath {
-			get {
-				string p = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".flowmap");
-				Directory.CreateDirectory(p);
-				return p;
-			}
-		}
 
 		/// <summary>The reload happens at the end of the frame.</summary>
 		public static void LoadLevel(int index) { Engine.PendingLevel = index; }
@@ -135,25 +119,14 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, 's', value ?? ""); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
 			string s; int v;
 			return TryGet(key, 'i', out s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
 		}
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string s; float v;
-			return TryGet(key, 'f', out s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { string s; return TryGet(key, 's', out s) ? s : defaultValue; }
-		public static bool HasKey(string key) { return key != null && Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (key != null && Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		public static void Save()
 		{
@@ -175,7 +148,6 @@ namespace UnityEngine
 
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static bool supportsRenderTextures { get { return false; } }
-		public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
 		public static string deviceUniqueIdentifier {
 			get {
 				if (s_id != null) return s_id;
@@ -199,17 +171,10 @@ namespace UnityEngine
 			Console.Out.Flush();
 		}
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogError(object message, Object context) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Error: ", exception); }
 		public static void LogException(Exception exception, Object context) { Write("Error: ", exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static bool isDebugBuild { get { return false; } }
 	}
 }

@@ -11,22 +11,14 @@ namespace UnityEngine
 
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
-		public RenderTexture targetTexture { get; set; }
 
-		// Normalized viewport rectangle; pixelRect follows the screen size from it.
-		public Rect rect { get { return m_rect; } set { m_rect = value; } }
+		// pixelRect follows the screen size from the normalized viewport rectangle.
 		public Rect pixelRect {
 			get { return new Rect(m_rect.x * Screen.width, m_rect.y * Screen.height, m_rect.width * Screen.width, m_rect.height * Screen.height); }
 			set { m_rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
 		public float aspect {
 			get {
 				if (m_aspect > 0f) return m_aspect;
@@ -35,7 +27,6 @@ namespace UnityEngine
 			}
 			set { m_aspect = value; }
 		}
-		public void ResetAspect() { m_aspect = -1f; }
 
 		public static Camera main {
 			get {
@@ -43,15 +34,6 @@ namespace UnityEngine
 					if (c is Camera cam && !cam.m_destroyed && cam.enabled && cam.gameObject.activeInHierarchy && cam.gameObject.tag == "MainCamera")
 						return cam;
 				return null;
-			}
-		}
-
-		public static Camera[] allCameras {
-			get {
-				List<Camera> list = new List<Camera>();
-				foreach (Component c in Engine.Components)
-					if (c is Camera cam && !cam.m_destroyed && cam.enabled && cam.gameObject.activeInHierarchy) list.Add(cam);
-				return list.ToArray();
 			}
 		}
 
@@ -90,25 +72,6 @@ namespace UnityEngine
 			return FromCameraSpace(new Vector3(nx * t * aspect * z, ny * t * z, z));
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 s = WorldToScreenPoint(position);
-			Rect r = pixelRect;
-			return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z);
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return ScreenToWorldPoint(new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z));
-		}
-
-		public Vector3 ScreenToViewportPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
-		}
-
 		// A ray from the near plane through the screen point (bottom-left origin).
 		public Ray ScreenPointToRay(Vector3 position)
 		{
@@ -116,14 +79,6 @@ namespace UnityEngine
 			if (orthographic) return new Ray(near, transform.forward);
 			return new Ray(near, near - transform.position);
 		}
-
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return ScreenPointToRay(new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, 0f));
-		}
-
-		public void Render() { }
 	}
 
 	public struct RaycastHit
@@ -134,14 +89,11 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public int triangleIndex { get; internal set; }
 		public Collider collider { get { return m_collider; } }
-		public Transform transform { get { return (object)m_collider == null ? null : m_collider.transform; } }
 	}
 
 	public abstract class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
-		public abstract Bounds bounds { get; }
 
 		internal abstract bool RaycastInternal(Ray ray, float maxDistance, out RaycastHit hit);
 
@@ -167,8 +119,6 @@ namespace UnityEngine
 				size = f.sharedMesh.bounds.size;
 			}
 		}
-
-		public override Bounds bounds { get { return Physics.TransformBounds(new Bounds(center, size), transform.localToWorldMatrix); } }
 
 		internal override bool RaycastInternal(Ray ray, float maxDistance, out RaycastHit hit)
 		{
@@ -204,21 +154,12 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
-		public bool smoothSphereCollisions { get; set; }
 
 		// As in Unity, a mesh collider added next to a mesh takes that mesh.
 		internal override void OnAttachedInternal()
 		{
 			MeshFilter f = GetComponent<MeshFilter>();
 			if ((object)f != null) sharedMesh = f.sharedMesh;
-		}
-
-		public override Bounds bounds {
-			get {
-				if ((object)sharedMesh == null) return new Bounds(transform.position, Vector3.zero);
-				return Physics.TransformBounds(sharedMesh.bounds, transform.localToWorldMatrix);
-			}
 		}
 
 		internal override bool RaycastInternal(Ray ray, float maxDistance, out RaycastHit hit)
@@ -267,15 +208,8 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 
-		public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray, out h, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray, out h, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit h; return Raycast(ray, out h, distance, layerMask); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(new Ray(origin, direction), out hitInfo, distance, DefaultRaycastLayers); }
 
 		// The nearest hit among the enabled colliders of active objects on the layers in the mask.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
@@ -286,8 +220,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public enum ScaleMode
 	{
-		StretchToFill = 0,
-		ScaleAndCrop = 1,
 		ScaleToFit = 2,
 	}
 
@@ -42,50 +40,25 @@ namespace UnityEngine
 		public static string GetNameOfFocusedControl() { return GuiCore.GetNameOfFocusedControl(); }
 
 		public static void Label(Rect position, string text) { GuiCore.DoLabel("Label", position, new GUIContent(text)); }
-		public static void Label(Rect position, Texture image) { GuiCore.DoLabel("Label", position, new GUIContent(image)); }
-		public static void Label(Rect position, GUIContent content) { GuiCore.DoLabel("Label", position, content); }
 		public static void Label(Rect position, string text, GUIStyle style) { GuiCore.DoLabel("Label", position, new GUIContent(text)); }
-		public static void Label(Rect position, Texture image, GUIStyle style) { GuiCore.DoLabel("Label", position, new GUIContent(image)); }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { GuiCore.DoLabel("Label", position, content); }
 
 		public static void Box(Rect position, string text) { GuiCore.DoLabel("Box", position, new GUIContent(text)); }
-		public static void Box(Rect position, Texture image) { GuiCore.DoLabel("Box", position, new GUIContent(image)); }
-		public static void Box(Rect position, GUIContent content) { GuiCore.DoLabel("Box", position, content); }
 		public static void Box(Rect position, string text, GUIStyle style) { GuiCore.DoLabel("Box", position, new GUIContent(text)); }
-		public static void Box(Rect position, Texture image, GUIStyle style) { GuiCore.DoLabel("Box", position, new GUIContent(image)); }
 		public static void Box(Rect position, GUIContent content, GUIStyle style) { GuiCore.DoLabel("Box", position, content); }
 
 		public static bool Button(Rect position, string text) { return GuiCore.DoButton(position, new GUIContent(text)); }
-		public static bool Button(Rect position, Texture image) { return GuiCore.DoButton(position, new GUIContent(image)); }
-		public static bool Button(Rect position, GUIContent content) { return GuiCore.DoButton(position, content); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return GuiCore.DoButton(position, new GUIContent(text)); }
-		public static bool Button(Rect position, Texture image, GUIStyle style) { return GuiCore.DoButton(position, new GUIContent(image)); }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return GuiCore.DoButton(position, content); }
 
 		public static bool Toggle(Rect position, bool value, string text) { return GuiCore.DoToggle(position, value, new GUIContent(text)); }
-		public static bool Toggle(Rect position, bool value, GUIContent content) { return GuiCore.DoToggle(position, value, content); }
-		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return GuiCore.DoToggle(position, value, new GUIContent(text)); }
-		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) { return GuiCore.DoToggle(position, value, content); }
-
-		public static string TextField(Rect position, string text) { return GuiCore.DoTextField(position, text); }
-		public static string TextField(Rect position, string text, GUIStyle style) { return GuiCore.DoTextField(position, text); }
 
 		public static void DrawTexture(Rect position, Texture image) { GuiCore.DoTexture(position, image); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { GuiCore.DoTexture(position, image); }
 
-		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount)
-		{
-			return GuiCore.DoSelectionGrid("SelectionGrid", position, selected, GUILayout.ToContents(texts), xCount);
-		}
-
 		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style)
 		{
 			return GuiCore.DoSelectionGrid("SelectionGrid", position, selected, GUILayout.ToContents(texts), xCount);
-		}
-
-		public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount, GUIStyle style)
-		{
-			return GuiCore.DoSelectionGrid("SelectionGrid", position, selected, content, xCount);
 		}
 	}
 }

@@ -12,31 +12,12 @@ namespace UnityEngine
 		public GUIContent(Texture image) : this(string.Empty, image, string.Empty) { }
 		public GUIContent(string text, Texture image) : this(text, image, string.Empty) { }
 		public GUIContent(string text, string tooltip) : this(text, null, tooltip) { }
-		public GUIContent(Texture image, string tooltip) : this(string.Empty, image, tooltip) { }
 
 		public GUIContent(string text, Texture image, string tooltip)
 		{
 			this.text = text ?? string.Empty;
 			this.image = image;
 			this.tooltip = tooltip ?? string.Empty;
-		}
-
-		public GUIContent(GUIContent src)
-		{
-			if (src == null) return;
-			text = src.text;
-			image = src.image;
-			tooltip = src.tooltip;
-		}
-
-		internal static GUIContent Temp(string text)
-		{
-			return new GUIContent(text);
-		}
-
-		internal static GUIContent Temp(Texture image)
-		{
-			return new GUIContent(image);
 		}
 	}
 }

@@ -18,8 +18,6 @@ namespace UnityEngine
 
 	public enum FocusType
 	{
-		Native = 0,
-		Keyboard = 1,
 		Passive = 2,
 	}
 
@@ -55,15 +53,6 @@ namespace UnityEngine
 		{
 			get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; }
 		}
-
-		public bool isKey
-		{
-			get { return type == EventType.KeyDown || type == EventType.KeyUp; }
-		}
-
-		public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
-		public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
-		public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
 
 		/// <summary>Marks the event used: later GUI code sees EventType.Used. Repaint and Layout can't be used.</summary>
 		public void Use()

@@ -226,7 +226,6 @@ namespace UnityEngine
 
 		// ---- recording ----
 
-		internal static bool Recording { get { return s_recording; } }
 		internal static int RecordCount { get { return s_drawn.Count; } }
 
 		internal static void Record(string kind, string text, string value, Rect local, bool focused)

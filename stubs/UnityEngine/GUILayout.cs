@@ -49,15 +49,12 @@ namespace UnityEngine
 		public static void Label(Texture image, params GUILayoutOption[] options) { Label(new GUIContent(image), GUI.skin.label, options); }
 		public static void Label(GUIContent content, params GUILayoutOption[] options) { Label(content, GUI.skin.label, options); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Label(new GUIContent(text), style, options); }
-		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { Label(new GUIContent(image), style, options); }
 
 		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
 			GuiCore.DoLabel("Label", Place(content, style, options, false), content);
 		}
 
-		public static void Box(string text, params GUILayoutOption[] options) { Box(new GUIContent(text), GUI.skin.box, options); }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { Box(content, GUI.skin.box, options); }
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { Box(new GUIContent(text), style, options); }
 
 		public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
@@ -68,7 +65,6 @@ namespace UnityEngine
 		// ---- buttons, toggles, text fields ----
 
 		public static bool Button(string text, params GUILayoutOption[] options) { return Button(new GUIContent(text), GUI.skin.button, options); }
-		public static bool Button(Texture image, params GUILayoutOption[] options) { return Button(new GUIContent(image), GUI.skin.button, options); }
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return Button(content, GUI.skin.button, options); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return Button(new GUIContent(text), style, options); }
 
@@ -79,7 +75,6 @@ namespace UnityEngine
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return Toggle(value, new GUIContent(text), GUI.skin.toggle, options); }
 		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return Toggle(value, content, GUI.skin.toggle, options); }
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return Toggle(value, new GUIContent(text), style, options); }
 
 		public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
@@ -96,9 +91,6 @@ namespace UnityEngine
 		{
 			return GuiCore.DoTextField(Place(new GUIContent(text), style, options, true), text);
 		}
-
-		/// <summary>Cells share one width, the widest text's; the whole bar is one element.</summary>
-		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return Toolbar(selected, texts, GUI.skin.button, options); }
 
 		public static int Toolbar(int selected, string[] texts, GUIStyle style, params GUILayoutOption[] options)
 		{
@@ -125,21 +117,15 @@ namespace UnityEngine
 		// ---- groups ----
 
 		public static void BeginHorizontal(params GUILayoutOption[] options) { GuiCore.BeginGroup(false, null, null, options); }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GuiCore.BeginGroup(false, null, style, options); }
 		public static void BeginHorizontal(string text, GUIStyle style, params GUILayoutOption[] options) { GuiCore.BeginGroup(false, new GUIContent(text), style, options); }
-		public static void BeginHorizontal(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GuiCore.BeginGroup(false, content, style, options); }
 		public static void EndHorizontal() { GuiCore.EndGroup(); }
 
 		public static void BeginVertical(params GUILayoutOption[] options) { GuiCore.BeginGroup(true, null, null, options); }
-		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { GuiCore.BeginGroup(true, null, style, options); }
 		public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options) { GuiCore.BeginGroup(true, new GUIContent(text), style, options); }
-		public static void BeginVertical(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GuiCore.BeginGroup(true, content, style, options); }
 		public static void EndVertical() { GuiCore.EndGroup(); }
 
 		public static void BeginArea(Rect screenRect) { GuiCore.BeginArea(screenRect, null, null); }
-		public static void BeginArea(Rect screenRect, string text) { GuiCore.BeginArea(screenRect, new GUIContent(text), null); }
 		public static void BeginArea(Rect screenRect, string text, GUIStyle style) { GuiCore.BeginArea(screenRect, new GUIContent(text), style); }
-		public static void BeginArea(Rect screenRect, GUIContent content, GUIStyle style) { GuiCore.BeginArea(screenRect, content, style); }
 		public static void EndArea() { GuiCore.EndArea(); }
 
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GUIUtility: control IDs, the hot control and keyboard focus.
+// Stand-in for UnityEngine.GUIUtility: control IDs and the hot control.
 namespace UnityEngine
 {
 	public static class GUIUtility
@@ -6,20 +6,8 @@ namespace UnityEngine
 		/// <summary>The control that took the mouse-down and gets the mouse-up; 0 when none.</summary>
 		public static int hotControl { get; set; }
 
-		/// <summary>The control with keyboard focus; 0 when none.</summary>
-		public static int keyboardControl
-		{
-			get { return GuiCore.KeyboardControl; }
-			set { GuiCore.KeyboardControl = value; }
-		}
-
 		/// <summary>IDs are the calling behaviour's base plus a counter reset at each OnGUI call, so they are the same every pass.</summary>
 		public static int GetControlID(int hint, FocusType focus)
-		{
-			return GuiCore.NextControlId();
-		}
-
-		public static int GetControlID(int hint, FocusType focus, Rect position)
 		{
 			return GuiCore.NextControlId();
 		}

@@ -26,14 +26,6 @@ namespace UnityEngine
 		{ return new HostInput { type = HostInputType.MouseDown, position = new Vector2(x, y), button = button, clickCount = clickCount }; }
 		public static HostInput MouseUp(float x, float y, int button = 0, int clickCount = 1)
 		{ return new HostInput { type = HostInputType.MouseUp, position = new Vector2(x, y), button = button, clickCount = clickCount }; }
-		public static HostInput MouseMove(float x, float y)
-		{ return new HostInput { type = HostInputType.MouseMove, position = new Vector2(x, y) }; }
-		public static HostInput KeyDown(KeyCode key, char character = '\0')
-		{ return new HostInput { type = HostInputType.KeyDown, keyCode = key, character = character }; }
-		public static HostInput KeyUp(KeyCode key)
-		{ return new HostInput { type = HostInputType.KeyUp, keyCode = key }; }
-		public static HostInput Scroll(float notches)
-		{ return new HostInput { type = HostInputType.ScrollWheel, delta = notches }; }
 	}
 
 	public static partial class Host
@@ -385,12 +377,6 @@ namespace UnityEngine
 		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in s_coroutines) if (ReferenceEquals(co.m_owner, owner)) co.m_done = true;
-		}
-
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine co in s_coroutines)
-				if (ReferenceEquals(co.m_owner, owner) && ReferenceEquals(co.m_routine, routine)) co.m_done = true;
 		}
 	}
 }

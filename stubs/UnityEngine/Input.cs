@@ -14,7 +14,6 @@ namespace UnityEngine
 		static Vector2 s_mouseTopLeft;
 		static float s_mouseX, s_mouseY, s_scroll;
 		static bool s_reset;
-		static string s_inputString = "";
 
 		internal static void Queue(HostInput input) { s_queue.Add(input); }
 
@@ -26,7 +25,6 @@ namespace UnityEngine
 			s_mouseTopLeft = Vector2.zero;
 			s_mouseX = s_mouseY = s_scroll = 0f;
 			s_reset = false;
-			s_inputString = "";
 		}
 
 		// Takes the inputs queued since the last frame and updates the frame's state.
@@ -39,7 +37,6 @@ namespace UnityEngine
 			s_reset = false;
 			s_scroll = 0f;
 			Vector2 start = s_mouseTopLeft;
-			StringBuilder typed = new StringBuilder();
 			foreach (HostInput i in s_frameInputs) {
 				switch (i.type) {
 					case HostInputType.MouseDown:
@@ -55,7 +52,6 @@ namespace UnityEngine
 						break;
 					case HostInputType.KeyDown:
 						if (i.keyCode != KeyCode.None) Press(i.keyCode);
-						if (i.character != '\0') typed.Append(i.character);
 						break;
 					case HostInputType.KeyUp:
 						if (i.keyCode != KeyCode.None) Release(i.keyCode);
@@ -67,7 +63,6 @@ namespace UnityEngine
 			}
 			s_mouseX = (s_mouseTopLeft.x - start.x) * 0.1f;
 			s_mouseY = -(s_mouseTopLeft.y - start.y) * 0.1f;
-			s_inputString = typed.ToString();
 			return s_frameInputs;
 		}
 
@@ -76,7 +71,6 @@ namespace UnityEngine
 
 		/// <summary>Mouse position with the origin top left, for the GUI's Event.mousePosition.</summary>
 		internal static Vector2 GuiMousePosition { get { return s_mouseTopLeft; } }
-		internal static IReadOnlyList<HostInput> FrameInputs { get { return s_frameInputs; } }
 
 		public static Vector3 mousePosition { get { return new Vector3(s_mouseTopLeft.x, Screen.height - s_mouseTopLeft.y, 0f); } }
 
@@ -87,9 +81,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool anyKey { get { return !s_reset && (s_held.Count > 0 || s_down.Count > 0); } }
-		public static bool anyKeyDown { get { return !s_reset && s_down.Count > 0; } }
-		public static string inputString { get { return s_reset ? "" : s_inputString; } }
 
 		public static float GetAxis(string axisName)
 		{
@@ -102,7 +93,6 @@ namespace UnityEngine
 					throw new System.ArgumentException("Input Axis " + axisName + " is not setup.");
 			}
 		}
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
 		public static void ResetInputAxes()
 		{

@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_instanceId; }
 
 		static bool IsAlive(Object o) { return !((object)o == null) && !o.m_destroyed; }
 
@@ -44,12 +43,6 @@ namespace UnityEngine
 		{
 			if (!IsAlive(obj)) return;
 			Engine.QueueDestroy(obj);
-		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			if (!IsAlive(obj)) return;
-			Engine.DestroyNow(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -88,13 +81,6 @@ namespace UnityEngine
 			for (int i = 0; i < found.Count; i++) result[i] = found[i];
 			return result;
 		}
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type)
-		{
-			Object[] all = FindObjectsOfType(type);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 	}
 
 	public sealed class GameObject : Object
@@ -104,7 +90,6 @@ namespace UnityEngine
 		bool m_activeSelf = true;
 		Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
 		public GameObject(string name, params Type[] components)
 		{
@@ -118,11 +103,8 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_transform; } }
-		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get; set; }
-		public bool CompareTag(string t) { return tag == t; }
-		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy {
 			get {
 				if (m_destroyed || !m_activeSelf) return false;
@@ -130,7 +112,6 @@ namespace UnityEngine
 				return (object)p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -170,36 +151,8 @@ namespace UnityEngine
 				if (!c.m_destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
 			return null;
 		}
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_components)
-				if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
-			return list.ToArray();
-		}
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			foreach (Component c in m_components)
-				if (!c.m_destroyed && c is T t) list.Add(t);
-			return list.ToArray();
-		}
-		public Component GetComponentInChildren(Type type)
-		{
-			if (!activeInHierarchy) return null;
-			Component c = GetComponent(type);
-			if ((object)c != null) return c;
-			for (int i = 0; i < m_transform.childCount; i++) {
-				c = m_transform.GetChild(i).gameObject.GetComponentInChildren(type);
-				if ((object)c != null) return c;
-			}
-			return null;
-		}
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (m_destroyed || !activeInHierarchy) return;
@@ -213,8 +166,6 @@ namespace UnityEngine
 		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		public static GameObject Find(string name)
 		{
@@ -232,13 +183,6 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in Engine.GameObjects)
 				if (!go.m_destroyed && go.name == name && go.activeInHierarchy) return go;
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.GameObjects)
-				if (!go.m_destroyed && go.tag == tag && go.activeInHierarchy) return go;
 			return null;
 		}
 	}

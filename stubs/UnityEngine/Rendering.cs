@@ -5,9 +5,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAHalf = 17, RGBAFloat = 20 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, ARGB32 = 5, RGBAHalf = 17, RGBAFloat = 20 }
+	public enum RenderTextureFormat { ARGBHalf = 2, ARGBFloat = 11 }
+	public enum FilterMode { Bilinear = 1 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
@@ -15,12 +15,12 @@ namespace UnityEngine
 		internal int m_width, m_height;
 		internal Color[] m_pixels = new Color[0];
 
+		internal static byte ToByte(float f) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f); }
+
 		public virtual int width { get { return m_width; } set { throw new Exception("Not allowed to set width of this texture"); } }
 		public virtual int height { get { return m_height; } set { throw new Exception("Not allowed to set height of this texture"); } }
 		public TextureWrapMode wrapMode { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
-		public Vector2 texelSize { get { return new Vector2(1f / m_width, 1f / m_height); } }
 
 		internal void Allocate(int w, int h)
 		{
@@ -70,9 +70,6 @@ namespace UnityEngine
 			for (int i = 0; i < m_pixels.Length; i++) m_pixels[i] = init;
 		}
 
-		public TextureFormat format { get { return m_format; } }
-		public int mipmapCount { get { return m_mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(m_width, m_height)), 2)) : 1; } }
-
 		// The value the texture keeps for a color, given its format.
 		Color Store(Color c)
 		{
@@ -84,7 +81,7 @@ namespace UnityEngine
 				default: return new Color(Q(c.r), Q(c.g), Q(c.b), Q(c.a));
 			}
 		}
-		static float Q(float f) { return Color32.ToByte(f) / 255f; }
+		static float Q(float f) { return ToByte(f) / 255f; }
 
 		public Color GetPixel(int x, int y) { return Texel(x, y); }
 		public void SetPixel(int x, int y, Color color)
@@ -94,43 +91,14 @@ namespace UnityEngine
 		}
 		public Color GetPixelBilinear(float u, float v) { return SampleBilinear(u, v); }
 		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-		public Color[] GetPixels(int miplevel) { return GetPixels(); }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] r = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = Texel(x + i, y + j);
-			return r;
-		}
 		public void SetPixels(Color[] colors) { SetPixels(colors, 0); }
 		public void SetPixels(Color[] colors, int miplevel)
 		{
 			if (colors == null || colors.Length != m_pixels.Length) throw new ArgumentException("Array size must be at least width*height");
 			for (int i = 0; i < colors.Length; i++) m_pixels[i] = Store(colors[i]);
 		}
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-		}
-		public Color32[] GetPixels32()
-		{
-			Color32[] r = new Color32[m_pixels.Length];
-			for (int i = 0; i < r.Length; i++) r[i] = m_pixels[i];
-			return r;
-		}
-		public void SetPixels32(Color32[] colors)
-		{
-			if (colors == null || colors.Length != m_pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-			for (int i = 0; i < colors.Length; i++) m_pixels[i] = Store(colors[i]);
-		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-		public bool Resize(int width, int height) { Allocate(width, height); return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { m_format = format; m_mipmap = hasMipMap; Allocate(width, height); return true; }
 
 		// Reads a rectangle (bottom-left origin) of RenderTexture.active into this texture at (destX, destY).
 		public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, false); }
@@ -157,10 +125,10 @@ namespace UnityEngine
 				for (int x = 0; x < m_width; x++) {
 					Color c = m_pixels[srcRow + x];
 					int o = (y * m_width + x) * comps;
-					data[o] = Color32.ToByte(c.r);
-					data[o + 1] = Color32.ToByte(c.g);
-					data[o + 2] = Color32.ToByte(c.b);
-					if (!rgb) data[o + 3] = Color32.ToByte(c.a);
+					data[o] = ToByte(c.r);
+					data[o + 1] = ToByte(c.g);
+					data[o + 2] = ToByte(c.b);
+					if (!rgb) data[o + 3] = ToByte(c.a);
 				}
 			}
 			using (MemoryStream ms = new MemoryStream()) {
@@ -213,7 +181,6 @@ namespace UnityEngine
 
 		public static RenderTexture active { get; set; }
 
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			this.depth = depth;
@@ -222,23 +189,19 @@ namespace UnityEngine
 		}
 
 		public int depth { get; set; }
-		public RenderTextureFormat format { get { return m_format; } set { m_format = value; } }
 		public override int width { get { return m_width; } set { Allocate(value, m_height); } }
 		public override int height { get { return m_height; } set { Allocate(m_width, value); } }
-		public bool isPowerOfTwo { get; set; }
-		public bool useMipMap { get; set; }
 
 		public bool Create() { m_created = true; return true; }
 		public void Release() { m_created = false; }
 		public bool IsCreated() { return m_created; }
-		public void DiscardContents() { }
 
 		// Keeps a color the way this format would (8 bits a channel unless a float format).
 		internal Color Store(Color c)
 		{
 			if (m_format == RenderTextureFormat.ARGBFloat) return c;
 			if (m_format == RenderTextureFormat.ARGBHalf) return new Color((float)(Half)c.r, (float)(Half)c.g, (float)(Half)c.b, (float)(Half)c.a);
-			return new Color(Color32.ToByte(c.r) / 255f, Color32.ToByte(c.g) / 255f, Color32.ToByte(c.b) / 255f, Color32.ToByte(c.a) / 255f);
+			return new Color(ToByte(c.r) / 255f, ToByte(c.g) / 255f, ToByte(c.b) / 255f, ToByte(c.a) / 255f);
 		}
 	}
 
@@ -274,7 +237,6 @@ namespace UnityEngine
 			}
 			return s;
 		}
-		public bool isSupported { get { return true; } }
 	}
 
 	// A property store: textures, floats, vectors and colors by name.
@@ -296,32 +258,15 @@ namespace UnityEngine
 			renderQueue = source.renderQueue;
 		}
 
-		public Shader shader { get { return m_shader; } set { m_shader = value; } }
 		public int renderQueue { get; set; } = -1;
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
 		public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
 		public float GetFloat(string propertyName) { float f; return m_floats.TryGetValue(propertyName, out f) ? f : 0f; }
-		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
 		public void SetVector(string propertyName, Vector4 vector) { m_vectors[propertyName] = vector; }
 		public Vector4 GetVector(string propertyName) { Vector4 v; return m_vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero; }
-		public void SetColor(string propertyName, Color color) { m_vectors[propertyName] = color; }
-		public Color GetColor(string propertyName) { Vector4 v; return m_vectors.TryGetValue(propertyName, out v) ? (Color)v : Color.clear; }
-		public bool HasProperty(string propertyName)
-		{
-			return m_textures.ContainsKey(propertyName) || m_floats.ContainsKey(propertyName) || m_vectors.ContainsKey(propertyName)
-				|| propertyName == "_MainTex" || propertyName == "_Color";
-		}
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			foreach (var kv in mat.m_textures) m_textures[kv.Key] = kv.Value;
-			foreach (var kv in mat.m_floats) m_floats[kv.Key] = kv.Value;
-			foreach (var kv in mat.m_vectors) m_vectors[kv.Key] = kv.Value;
-		}
 
 		internal override Object Clone() { return new Material(this); }
 	}
@@ -331,9 +276,6 @@ namespace UnityEngine
 		Vector3[] m_vertices = new Vector3[0];
 		Vector3[] m_normals = new Vector3[0];
 		Vector2[] m_uv = new Vector2[0];
-		Vector2[] m_uv2 = new Vector2[0];
-		Color[] m_colors = new Color[0];
-		Vector4[] m_tangents = new Vector4[0];
 		int[] m_triangles = new int[0];
 		Bounds m_bounds;
 
@@ -343,9 +285,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); RecalculateBounds(); } }
 		public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
-		public Vector2[] uv2 { get { return (Vector2[])m_uv2.Clone(); } set { m_uv2 = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
-		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = value == null ? new Color[0] : (Color[])value.Clone(); } }
-		public Vector4[] tangents { get { return (Vector4[])m_tangents.Clone(); } set { m_tangents = value == null ? new Vector4[0] : (Vector4[])value.Clone(); } }
 		public int[] triangles {
 			get { return (int[])m_triangles.Clone(); }
 			set {
@@ -359,19 +298,10 @@ namespace UnityEngine
 			}
 		}
 		public int vertexCount { get { return m_vertices.Length; } }
-		public int subMeshCount { get { return 1; } set { } }
-		public int[] GetTriangles(int submesh) { return triangles; }
-		public void SetTriangles(int[] triangles, int submesh) { this.triangles = triangles; }
 		public Bounds bounds { get { return m_bounds; } set { m_bounds = value; } }
 
 		internal Vector3[] VerticesNoCopy { get { return m_vertices; } }
 		internal int[] TrianglesNoCopy { get { return m_triangles; } }
-
-		public void Clear()
-		{
-			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0];
-			m_colors = new Color[0]; m_tangents = new Vector4[0]; m_triangles = new int[0]; m_bounds = new Bounds();
-		}
 
 		public void RecalculateBounds()
 		{
@@ -396,7 +326,6 @@ namespace UnityEngine
 		}
 
 		public void Optimize() { }
-		public void MarkDynamic() { }
 
 		internal override Object Clone()
 		{
@@ -404,9 +333,6 @@ namespace UnityEngine
 			m.m_vertices = (Vector3[])m_vertices.Clone();
 			m.m_normals = (Vector3[])m_normals.Clone();
 			m.m_uv = (Vector2[])m_uv.Clone();
-			m.m_uv2 = (Vector2[])m_uv2.Clone();
-			m.m_colors = (Color[])m_colors.Clone();
-			m.m_tangents = (Vector4[])m_tangents.Clone();
 			m.m_triangles = (int[])m_triangles.Clone();
 			m.m_bounds = m_bounds;
 			return m;
@@ -416,23 +342,8 @@ namespace UnityEngine
 	public sealed class MeshFilter : Component
 	{
 		Mesh m_mesh;
-		bool m_instanced;
 
-		public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; m_instanced = false; } }
-		// Reading mesh makes a copy for this filter the first time, as Unity does.
-		public Mesh mesh {
-			get {
-				if ((object)m_mesh == null || m_mesh.m_destroyed) return null;
-				if (!m_instanced) {
-					Mesh copy = (Mesh)m_mesh.Clone();
-					copy.name = m_mesh.name + " Instance";
-					m_mesh = copy;
-					m_instanced = true;
-				}
-				return m_mesh;
-			}
-			set { m_mesh = value; m_instanced = true; }
-		}
+		public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -441,27 +352,16 @@ namespace UnityEngine
 		readonly HashSet<Material> m_instances = new HashSet<Material>();
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
 
 		public Material sharedMaterial {
 			get { return m_materials.Length > 0 ? m_materials[0] : null; }
 			set { if (m_materials.Length == 0) m_materials = new Material[1]; m_materials[0] = value; }
 		}
-		public Material[] sharedMaterials { get { return (Material[])m_materials.Clone(); } set { m_materials = value == null ? new Material[0] : (Material[])value.Clone(); } }
 
 		// The first read makes a copy of the shared material for this renderer alone.
 		public Material material {
 			get { return m_materials.Length > 0 ? Instance(0) : null; }
 			set { sharedMaterial = value; }
-		}
-		public Material[] materials {
-			get {
-				for (int i = 0; i < m_materials.Length; i++) Instance(i);
-				return (Material[])m_materials.Clone();
-			}
-			set { sharedMaterials = value; }
 		}
 
 		Material Instance(int i)

@@ -12,10 +12,6 @@ namespace UnityEngine
 	{
 		internal readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public byte[] data {
-			get { using (var c = new FormUrlEncodedContent(m_fields)) return c.ReadAsByteArrayAsync().GetAwaiter().GetResult(); }
-		}
 	}
 
 	public sealed class WWW : IDisposable
@@ -72,13 +68,8 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get { return m_url; } }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public float uploadProgress { get { return 1f; } }
 		public string error { get { return m_error; } }
-		public byte[] bytes { get { return m_bytes; } }
-		public int size { get { return m_bytes.Length; } }
 		public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
 		public Texture2D texture {
 			get {
@@ -87,10 +78,6 @@ namespace UnityEngine
 				return t;
 			}
 		}
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(m_bytes); }
 		public void Dispose() { }
-
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s ?? ""); }
 	}
 }

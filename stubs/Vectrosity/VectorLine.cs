@@ -24,12 +24,6 @@ namespace Vectrosity
 		public int layer { get; set; }
 		public bool active { get; set; }
 
-		/// <summary>The points as given (local to the transform passed to Draw3D, if any).</summary>
-		public Vector3[] points { get { return m_points; } }
-		public Vector3[] points3 { get { return m_points; } }
-		/// <summary>The points in world space as of the last Draw3D.</summary>
-		public Vector3[] worldPoints { get { return m_worldPoints; } }
-
 		public void Resize(Vector3[] newPoints)
 		{
 			m_points = newPoints ?? new Vector3[0];
