@@ -553,6 +553,16 @@ namespace UnityEngine
 			Event e = Event.current;
 			if (e == null) return false;
 			Tooltip(position, content);
+			if (e.type == EventType.Repaint) Record(kind, content.text, value, position, false);
+			return Released(id, position, e) && MouseOver(position);
+		}
+
+		/// <summary>
+		/// Takes the MouseDown over the control and the drags that follow; true on the MouseUp of the
+		/// control that took the MouseDown, while it is enabled.
+		/// </summary>
+		private static bool Released(int id, Rect position, Event e)
+		{
 			switch (e.GetTypeForControl(id))
 			{
 				case EventType.MouseDown:
@@ -570,11 +580,8 @@ namespace UnityEngine
 					{
 						GUIUtility.hotControl = 0;
 						e.Use();
-						return GUI.enabled && MouseOver(position);
+						return GUI.enabled;
 					}
-					break;
-				case EventType.Repaint:
-					Record(kind, content.text, value, position, false);
 					break;
 			}
 			return false;
@@ -664,44 +671,25 @@ namespace UnityEngine
 				cells[i] = new Rect(position.x + (i % xCount) * cellW, position.y + (i / xCount) * cellH, cellW, cellH);
 				Tooltip(cells[i], contents[i]);
 			}
-			switch (e.GetTypeForControl(id))
+			if (Released(id, position, e))
 			{
-				case EventType.MouseDown:
-					if (GUI.enabled && MouseOver(position))
+				for (int i = 0; i < n; i++)
+				{
+					if (MouseOver(cells[i]))
 					{
-						GUIUtility.hotControl = id;
-						e.Use();
+						if (i != selected) GUI.changed = true;
+						selected = i;
+						break;
 					}
-					break;
-				case EventType.MouseDrag:
-					if (GUIUtility.hotControl == id) e.Use();
-					break;
-				case EventType.MouseUp:
-					if (GUIUtility.hotControl == id)
-					{
-						GUIUtility.hotControl = 0;
-						e.Use();
-						if (GUI.enabled)
-						{
-							for (int i = 0; i < n; i++)
-							{
-								if (MouseOver(cells[i]))
-								{
-									if (i != selected) GUI.changed = true;
-									selected = i;
-									break;
-								}
-							}
-						}
-					}
-					break;
-				case EventType.Repaint:
-					for (int i = 0; i < n; i++)
-					{
-						string text = contents[i] != null ? contents[i].text : string.Empty;
-						Record(kind, text, i == selected ? "selected" : null, cells[i], false);
-					}
-					break;
+				}
+			}
+			if (e.type == EventType.Repaint)
+			{
+				for (int i = 0; i < n; i++)
+				{
+					string text = contents[i] != null ? contents[i].text : string.Empty;
+					Record(kind, text, i == selected ? "selected" : null, cells[i], false);
+				}
 			}
 			return selected;
 		}
