@@ -51,6 +51,8 @@ public class Commands
 	public void Start()
 	{
 		Scene.Load();
+		// The window has the focus from the start, as the engine's player tells the scripts.
+		Host.SetApplicationFocus(true);
 		Frames(3);
 	}
 
