@@ -41,23 +41,33 @@ namespace UnityEngine
 			// As in Unity, input events reach OnGUI before Update; the Repaint pass comes after LateUpdate.
 			RunGui(GuiBehaviours(), inputs);
 
+			foreach (MonoBehaviour b in StartPending())
+				if (b.m_live && !b.m_destroyed) MessageDispatch.Call(b, "Update");
+			Engine.ResumeCoroutines(false);
+			foreach (MonoBehaviour b in StartPending())
+				if (b.m_live && !b.m_destroyed) MessageDispatch.Call(b, "LateUpdate");
+
+			StartPending();
+			RunGui(GuiBehaviours(), null);
+
+			Engine.ResumeCoroutines(true);
+			Engine.EndOfFrame();
+			Time.AdvanceFrame();
+		}
+
+		/// <summary>
+		/// Starts the live behaviours not started yet, so one created during the frame is started
+		/// before its next message; answers the live behaviours.
+		/// </summary>
+		private static List<MonoBehaviour> StartPending()
+		{
 			List<MonoBehaviour> behaviours = Engine.LiveBehaviours();
 			foreach (MonoBehaviour b in behaviours)
 				if (b.m_live && !b.m_destroyed && !b.m_started) {
 					b.m_started = true;
 					MessageDispatch.Call(b, "Start");
 				}
-			foreach (MonoBehaviour b in behaviours)
-				if (b.m_live && !b.m_destroyed && b.m_started) MessageDispatch.Call(b, "Update");
-			Engine.ResumeCoroutines(false);
-			foreach (MonoBehaviour b in behaviours)
-				if (b.m_live && !b.m_destroyed && b.m_started) MessageDispatch.Call(b, "LateUpdate");
-
-			RunGui(GuiBehaviours(), null);
-
-			Engine.ResumeCoroutines(true);
-			Engine.EndOfFrame();
-			Time.AdvanceFrame();
+			return behaviours;
 		}
 
 		private static List<MonoBehaviour> GuiBehaviours()
