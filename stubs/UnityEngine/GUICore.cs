@@ -600,29 +600,18 @@ namespace UnityEngine
 				s_textSelectAll = true;
 			}
 			string result = text;
+			bool press = e.type == EventType.MouseDown;
+			Released(id, position, e);
+			if (press && GUIUtility.hotControl == id)
+			{
+				// A click takes the keyboard focus and selects the whole text.
+				KeyboardControl = id;
+				s_pendingFocusName = null;
+				s_textEditId = id;
+				s_textSelectAll = true;
+			}
 			switch (e.GetTypeForControl(id))
 			{
-				case EventType.MouseDown:
-					if (GUI.enabled && MouseOver(position))
-					{
-						GUIUtility.hotControl = id;
-						KeyboardControl = id;
-						s_pendingFocusName = null;
-						s_textEditId = id;
-						s_textSelectAll = true;
-						e.Use();
-					}
-					break;
-				case EventType.MouseDrag:
-					if (GUIUtility.hotControl == id) e.Use();
-					break;
-				case EventType.MouseUp:
-					if (GUIUtility.hotControl == id)
-					{
-						GUIUtility.hotControl = 0;
-						e.Use();
-					}
-					break;
 				case EventType.KeyDown:
 					if (GUI.enabled && s_keyboardControl == id)
 					{
