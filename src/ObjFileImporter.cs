@@ -3,8 +3,8 @@
  * (vt), normal (vn) and face (f) records into lists, then creates a Mesh. Face records keep the
  * index numbers exactly as written in the file. Each face point puts its position, normal and uv
  * at its vertex's index, and polygons are fanned into triangles. The position, normal and uv
- * arrays given to the mesh are sized by the larger of the position and normal counts, and the
- * mesh's bounds are recalculated before it is returned.
+ * arrays given to the mesh are sized by the position count, and the mesh's bounds are
+ * recalculated before it is returned.
  */
 using System;
 using System.IO;
@@ -69,12 +69,12 @@ public class ObjFileImporter
 					string[] subTokens = tokens [i].Split (new char[]{ '/' });
 					
 					// For "3/7/2" the point gets vertex 3, uv 7 and normal 2; a bare "3" sets only
-					// the vertex and leaves uv and normal at 0.
+					// the vertex, and "3//2" skips the uv; a part not given stays at 0.
 					f.points [i - 1].vertex = int.Parse (subTokens [0]);
-					if (subTokens.Length > 1)
+					if (subTokens.Length > 1 && subTokens [1] != "")
 						f.points [i - 1].uv = int.Parse (subTokens [1]);
 
-					if (subTokens.Length > 2)
+					if (subTokens.Length > 2 && subTokens [2] != "")
 						f.points [i - 1].normal = int.Parse (subTokens [2]);
 				}
 				faces.Add (f);
@@ -84,7 +84,7 @@ public class ObjFileImporter
 		
 		stream.Close ();
 		// Map poly to vertex object
-		int max = Math.Max (vertices.Count, normals.Count);
+		int max = vertices.Count;
 		var vertexArray = new Vector3[max];
 		var normalsArray = new Vector3[max];
 		var uvArray = new Vector2[max];

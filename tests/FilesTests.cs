@@ -40,6 +40,10 @@ public class FilesTests
 		using Session s = Session.WithTrial();
 		File.WriteAllText(Path.Combine(s.Folder, "shapes.obj"), QuadAndPentagon);
 		File.WriteAllText(Path.Combine(s.Folder, "broken.obj"), "v 0 0 0\nv 1 zz 0\nv 1 1 0\nf 1 2 3\n");
+		// A flat-shaded tent: five points, six normals, faces in the v//vn form.
+		File.WriteAllText(Path.Combine(s.Folder, "tent.obj"), "v 10 0 10\nv 12 0 10\nv 12 0 12\nv 10 0 12\nv 11 1 11\n"
+			+ "vn 0 1 -1\nvn 1 1 0\nvn 0 1 1\nvn -1 1 0\nvn 0 -1 0\nvn 0 -1 0\n"
+			+ "f 1//1 2//1 5//1\nf 2//2 3//2 5//2\nf 3//3 4//3 5//3\nf 4//4 1//4 5//4\nf 1//5 3//5 2//5\nf 1//6 4//6 3//6\n");
 
 		s.Run("click Mesh").Run(Browse(s.Folder)).Run("click shapes.obj", "click Select");
 		GameObject go = GameObject.Find("shapes");
@@ -53,10 +57,17 @@ public class FilesTests
 		Assert.Same(go, RuntimeObjectSelection.ActiveObject.gameObject);
 		Assert.Contains(" shapes", s.Texts);
 
+		s.Run("click Mesh", "click tent.obj", "click Select");
+		Mesh tent = GameObject.Find("tent").GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(5, tent.vertexCount);
+		Assert.Equal(new Vector3(0, -1, 0), tent.normals[0]);
+		Assert.Equal(new Vector3(11, 0.5f, 11), tent.bounds.center);
+		Assert.Equal(new Vector3(2, 1, 2), tent.bounds.size);
+
 		s.Run("click Mesh", "click broken.obj", "click Select");
 		Assert.Null(GameObject.Find("broken"));
-		Assert.Single(MeshLibrary.Meshes);
-		Assert.Single(Object.FindObjectsOfType(typeof(MeshObjectSerializer)));
+		Assert.Equal(2, MeshLibrary.Meshes.Length);
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(MeshObjectSerializer)).Length);
 	}
 
 	[Fact]
