@@ -13,7 +13,7 @@ public class Geometry
 
     public static bool PlaneRayIntersect(Ray ray, Vector3 planeNormal, float planeDistance, out Vector3 point)
     {
-        if (Vector3.Dot(ray.origin, planeNormal) == 0f)
+        if (Vector3.Dot(ray.direction, planeNormal) == 0f)
         {
             point = Vector3.zero;
             return false;
@@ -25,12 +25,12 @@ public class Geometry
 
     public static bool PlaneRayIntersect(Ray ray, Vector3 planeNormal, Vector3 planePosition, out Vector3 point)
     {
-        if (Vector3.Dot(ray.origin, planeNormal) == 0f)
+        if (Vector3.Dot(ray.direction, planeNormal) == 0f)
         {
             point = Vector3.zero;
             return false;
         }
-        float hitTime = -(Vector3.Dot(ray.origin, planeNormal) + planePosition.magnitude) / Vector3.Dot(ray.direction, planeNormal);
+        float hitTime = -(Vector3.Dot(ray.origin, planeNormal) - Vector3.Dot(planePosition, planeNormal)) / Vector3.Dot(ray.direction, planeNormal);
         point = ray.origin + hitTime * ray.direction.normalized;
         return true;
     }

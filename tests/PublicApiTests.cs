@@ -111,14 +111,15 @@ public class PublicApiTests
 		Assert.Equal(b, Geometry.ClosestPointOnLine(new Vector3(5, 1, 0), a, b));
 		Assert.Equal(a, Geometry.ClosestPointOnLine(new Vector3(-3, 0, 0), a, b));
 
-		Ray ray = new Ray(new Vector3(0, 10, -10), new Vector3(0, -1, 1));
 		Vector3 point;
-		Assert.True(Geometry.PlaneRayIntersect(ray, Vector3.up, -2f, out point));
-		Assert.True(Vector3.Distance(new Vector3(0, 2, -2), point) < 1e-4f);
-		Assert.True(Geometry.PlaneRayIntersect(ray, Vector3.up, new Vector3(0, -2, 0), out point));
-		Assert.True(Vector3.Distance(new Vector3(0, -2, 2), point) < 1e-4f);
-		Assert.False(Geometry.PlaneRayIntersect(new Ray(new Vector3(5, 0, 0), Vector3.down), Vector3.up, 0f, out point));
+		Assert.True(Geometry.PlaneRayIntersect(new Ray(Vector3.zero, Vector3.up), Vector3.up, -2f, out point));
+		Assert.True(Vector3.Distance(new Vector3(0, 2, 0), point) < 1e-4f);
+		Ray ray = new Ray(new Vector3(1, 5, 2), new Vector3(1, -2, 2));
+		Assert.True(Geometry.PlaneRayIntersect(ray, Vector3.up, new Vector3(7, 1, -3), out point));
+		Assert.True(Vector3.Distance(new Vector3(3, 1, 6), point) < 1e-4f);
+		Assert.False(Geometry.PlaneRayIntersect(new Ray(new Vector3(5, 1, 0), Vector3.right), Vector3.up, 0f, out point));
 		Assert.Equal(Vector3.zero, point);
+		Assert.False(Geometry.PlaneRayIntersect(new Ray(new Vector3(5, 1, 0), Vector3.right), Vector3.up, Vector3.zero, out point));
 
 		Assert.True(Geometry.SphereLineIntersectCheck(new Vector3(1, 1, 0), 1f, a, b));
 		Assert.False(Geometry.SphereLineIntersectCheck(new Vector3(1, 1, 0), 0.9f, a, b));
