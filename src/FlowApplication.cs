@@ -1,8 +1,8 @@
 /*
  * Coordinates the editor's session as one persistent object that other code reaches through static
  * members. The unsaved-changes flag drives every prompt: new, load and quit all ask to save first
- * when it is set. A chosen continuation is parked in OnFinishedSaving and runs once the serializer
- * reports the save done. New and load both reload the current Unity level and then re-find the
+ * when it is set. Answering Save parks the chosen continuation in OnFinishedSaving, where it runs
+ * once the serializer reports that save done; a cancelled browser or overwrite question drops it. New and load both reload the current Unity level and then re-find the
  * scene's panels, which are recreated by the reload. The object also starts the online version
  * check, resets simulators when the window is resized, and tracks window focus.
  */
@@ -35,12 +35,11 @@ public class FlowApplication : MonoBehaviour
 	public static void NewScene()
 	{
 		if (Instance.m_changedSinceLastSave) {
-			// The pending action is stored so that a save finishing through FinishedSaving carries
-			// on into it; the same action is also handed to the dialog directly.
-			Instance.OnFinishedSaving = Instance.ConfirmedNewScene;
+			// Save stores the pending action so that its save, finishing through FinishedSaving,
+			// carries on into it; Don't Save runs the same action directly.
 			PopupDialog.GetYesNoCancelPopup("Save scene?",
 				"Do you want to save the current unsaved scene?",
-				"Save", "Cancel", "Don't Save", SaveScene, Instance.ConfirmedNewScene);
+				"Save", "Cancel", "Don't Save", delegate { Instance.OnFinishedSaving = Instance.ConfirmedNewScene; SaveScene(); }, Instance.ConfirmedNewScene);
 			
 		} else {
 			Instance.ConfirmedNewScene();
@@ -69,10 +68,9 @@ public class FlowApplication : MonoBehaviour
 		if (Instance.m_changedSinceLastSave) {
 			// Same pattern as NewScene, except that the continuation opens the load browser
 			// instead of clearing the scene.
-			Instance.OnFinishedSaving = Instance.BrowseForSceneToLoad;
 			PopupDialog.GetYesNoCancelPopup("Save scene?",
 				"Do you want to save the current unsaved scene?",
-				"Save", "Cancel", "Don't Save", SaveScene, Instance.BrowseForSceneToLoad);
+				"Save", "Cancel", "Don't Save", delegate { Instance.OnFinishedSaving = Instance.BrowseForSceneToLoad; SaveScene(); }, Instance.BrowseForSceneToLoad);
 		} else {
 			Instance.BrowseForSceneToLoad();
 		}
@@ -81,10 +79,9 @@ public class FlowApplication : MonoBehaviour
 	public static void Quit()
 	{
 		if (Instance.m_changedSinceLastSave) {
-			Instance.OnFinishedSaving = Instance.ConfirmedQuit;
 			PopupDialog.GetYesNoCancelPopup("Save file?",
 				"Do you want to save the current unsaved scene before quiting?",
-				"Save", "Cancel", "Don't Save",	SaveScene, Instance.ConfirmedQuit);
+				"Save", "Cancel", "Don't Save",	delegate { Instance.OnFinishedSaving = Instance.ConfirmedQuit; SaveScene(); }, Instance.ConfirmedQuit);
 		} else {
 			Instance.ConfirmedQuit();
 		}
@@ -290,6 +287,9 @@ public class FlowApplication : MonoBehaviour
 	
 	private void SaveSceneAsCallback(string path)
 	{
+		// The pending continuation goes on only with a save that goes ahead.
+		VoidEvent next = OnFinishedSaving;
+		OnFinishedSaving = null;
 		if (!string.IsNullOrEmpty(path)) {
 			
 			if (!path.EndsWith(".flow")) {
@@ -303,9 +303,10 @@ public class FlowApplication : MonoBehaviour
 				FileToSave = path;
 				PopupDialog.GetConfirmPopup("Overwrite existing file",
 					"Are you sure you want to overwrite:\n\n" + path,
-					"Ok", "Cancel", DoSaveScene);
+					"Ok", "Cancel", delegate { OnFinishedSaving = next; DoSaveScene(); });
 			} else {
 				FileToSave = path;
+				OnFinishedSaving = next;
 				DoSaveScene();
 			}
 		}

@@ -216,6 +216,35 @@ public class FilesTests
 		Assert.Null(GameObject.Find("Flowmap Generator"));
 	}
 
+	/// <summary>A Cancel in the save prompt of New, Open or Quit, or in the Save As browser or overwrite question that its Save opens, leaves a later save alone; Save carries on.</summary>
+	[Fact]
+	public void SceneFiles_CancelledPromptOrSaveLeavesNoFollowUpForALaterSave()
+	{
+		using Session s = Session.WithTrial();
+		string path = Path.Combine(s.Folder, "river.flow");
+		s.Run("click Generator", "key ctrl+q", "click Save", "click Cancel");
+		s.Run("key ctrl+s").Run(Browse(s.Folder)).Run("click File name +1", "type river", "click Save");
+		Assert.Equal(path, Title);
+		Assert.False(Host.QuitRequested);
+		foreach (string ask in new[] { "key ctrl+n", "key ctrl+o", "key ctrl+q" }) {
+			s.Run("click Fluid Add", ask, "click Cancel", "key ctrl+s", "frames 2");
+			Assert.Equal(path, Title);
+			Assert.DoesNotContain("Load Scene", s.Texts);
+			Assert.False(Host.QuitRequested);
+		}
+
+		s.Run("click Fluid Add", "key ctrl+o", "click Save");
+		Assert.Contains("Load Scene", s.Texts);
+		s.Run("click Cancel", "click Force", "key ctrl+n", "click Save", "frames 2");
+		Assert.Equal("untitled", Title);
+		Assert.Null(GameObject.Find("Flowmap Generator"));
+
+		s.Run("click Generator", "key ctrl+q", "click Save", "click river.flow", "click Save", "click Cancel");
+		s.Run("key ctrl+shift+s", "click river.flow", "click Save", "click Ok");
+		Assert.Equal(path, Title);
+		Assert.False(Host.QuitRequested);
+	}
+
 	/// <summary>Open brings back objects, textures and meshes; a moved folder is found by the relative paths.</summary>
 	[Fact]
 	public void SceneFiles_OpenFromMovedFolder_RestoresObjectsTexturesMeshes()
