@@ -151,6 +151,22 @@ public class FlowmapGeneratorSerializer : SerializableObject
     }
   }
 
+  public override void OnAssetChanged(AssetData asset)
+  {
+    // A reimported texture keeps its guid, so the heightmap takes the new asset in the old one's place.
+    TextureAsset textureAsset = asset as TextureAsset;
+    if(textureAsset != null && heightmapTextureAsset != null && textureAsset.Guid == heightmapTextureAsset.Guid)
+    {
+      heightmapTextureAsset = textureAsset;
+      FlowTextureHeightmap textureHeightmap = gameObject.GetComponent<FlowTextureHeightmap>();
+      if(textureHeightmap)
+      {
+        textureHeightmap.HeightmapTexture = heightmapTextureAsset.Texture as Texture2D;
+        textureHeightmap.isRaw = heightmapTextureAsset.IsRaw;
+      }
+    }
+  }
+
   public void SetHeightmapStyle(HeightmapStyle style)
   {
     heightmapStyle = style;

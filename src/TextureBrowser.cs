@@ -193,7 +193,10 @@ public class TextureBrowser : MonoBehaviour
 			{
 			if (!m_selectedTexture.IsRaw)
 			{
+				// The reimport destroys the old asset, which clears its guid, so the guid is kept first.
+				string guid							= m_selectedTexture.Guid;
 				TextureLibrary.Reimport(m_selectedTexture);
+				m_selectedTexture					= TextureLibrary.GetTextureAssetWithGuid(guid);
 			}
 			else
 			{
@@ -353,7 +356,9 @@ public class TextureBrowser : MonoBehaviour
 	{
 		if (!string.IsNullOrEmpty(path))
 		{
+			string guid										= m_selectedTexture.Guid;
 			TextureLibrary.ReplaceTexture(m_selectedTexture, path);
+			m_selectedTexture								= TextureLibrary.GetTextureAssetWithGuid(guid);
 		}
 	}
 
@@ -428,6 +433,7 @@ public class TextureBrowser : MonoBehaviour
 							}
 							else
 							{
+								string guid					= m_rawAssetToReplace.Guid;
 								TextureLibrary.ReplaceRawTexture(
 									m_rawAssetToReplace,
 									m_rawImportPath,
@@ -435,6 +441,7 @@ public class TextureBrowser : MonoBehaviour
 									int.Parse(m_rawImportHeight),
 									m_rawImportByteOrder);
 
+								m_selectedTexture			= TextureLibrary.GetTextureAssetWithGuid(guid);
 								m_rawAssetToReplace			= null;
 							}
 
@@ -450,6 +457,7 @@ public class TextureBrowser : MonoBehaviour
 				{
 					try
 					{
+						string guid					= m_selectedTexture.Guid;
 						TextureLibrary.ReimportRaw(
 							m_selectedTexture,
 							int.Parse(m_rawImportWidth),
@@ -457,7 +465,7 @@ public class TextureBrowser : MonoBehaviour
 							m_rawImportByteOrder);
 						dialog.Close();
 
-						m_selectedTexture			= TextureLibrary.Textures[TextureLibrary.Textures.Length - 1];
+						m_selectedTexture			= TextureLibrary.GetTextureAssetWithGuid(guid);
 					}
 					catch
 					{

@@ -125,9 +125,9 @@ public class FilesTests
 		Assert.Contains("16", s.Texts);
 	}
 
-	/// <summary>Reimport All (raw ones kept), Replace Missing and Remove.</summary>
+	/// <summary>Reimport All (raw ones kept; the generator's heightmap takes the new texture), a RAW reimport keeps its texture selected, Replace Missing and Remove.</summary>
 	[Fact]
-	public void TextureBrowser_ReimportAllReplaceMissingRemove()
+	public void TextureBrowser_ReimportAllReimportRawReplaceMissingRemove()
 	{
 		using Session s = Session.WithTrial();
 		string red = Path.Combine(s.Folder, "red.png"), gone = Path.Combine(s.Folder, "gone.png"), blue = Path.Combine(s.Folder, "blue.png");
@@ -135,16 +135,26 @@ public class FilesTests
 		File.WriteAllBytes(gone, Solid(4, 4, Color.red).EncodeToPNG());
 		File.WriteAllBytes(blue, Solid(4, 4, Color.blue).EncodeToPNG());
 		File.WriteAllBytes(Path.Combine(s.Folder, "h.raw"), new byte[2 * 2 * 2]);
-		s.Run("click Window", "click Texture Browser", "click Import").Run(Browse(s.Folder)).Run("click red.png", "click Select");
-		s.Run("click Import", "click gone.png", "click Select");
+		s.Run("click Generator", "mouse move 1100 450", "scroll -40", "click Render", "click Texture", "click None", "click Import").Run(Browse(s.Folder)).Run("click red.png", "click Select");
 		s.Run("click Import 16bit RAW", "click h.raw", "click Select", "click Width +1", "type 2", "click Height +1", "type 2", "click Import");
+		s.Run("click Import", "click gone.png", "click Select");
+		ClickThumbnail(s, "red");
+		s.Run("click Select");
+		FlowmapGeneratorSerializer generator = GameObject.Find("Flowmap Generator").GetComponent<FlowmapGeneratorSerializer>();
 
 		File.WriteAllBytes(red, Solid(4, 4, Color.green).EncodeToPNG());
-		s.Run("click Reimport All");
-		Assert.Equal(Color.green, ((Texture2D)TextureLibrary.Textures.Single(t => t.Name == "red").Texture).GetPixel(0, 0));
+		s.Run("click red", "click Reimport All");
+		Assert.Same(TextureLibrary.Textures.Single(t => t.Name == "red"), generator.heightmapTextureAsset);
+		Assert.Equal(Color.green, ((Texture2D)generator.GetComponent<FlowTextureHeightmap>().HeightmapTexture).GetPixel(0, 0));
 		Assert.True(TextureLibrary.Textures.Single(t => t.Name == "h").IsRaw);
 
+		ClickThumbnail(s, "h");
+		s.Run("click Reimport Selected", "click Reimport", "click Select");
+		Assert.Equal("h", generator.heightmapTextureAsset.Name);
+		Assert.True(generator.GetComponent<FlowTextureHeightmap>().isRaw);
+
 		File.Delete(gone);
+		s.Run("click h");
 		ClickThumbnail(s, "gone");
 		s.Run("click Replace Missing", "click blue.png", "click Select");
 		TextureAsset replaced = TextureLibrary.Textures.Single(t => t.Name == "gone");
