@@ -143,7 +143,7 @@ public class Commands
 		ReleaseModifiers();
 		// A second click at the same point soon after the first counts as a double click.
 		m_clickCount = position == m_lastClickPosition && Time.frameCount - m_lastClickFrame < 30 ? m_clickCount + 1 : 1;
-		m_mouse = position;
+		MoveTo(position);
 		Host.QueueInput(new HostInput { type = HostInputType.MouseDown, position = position, button = 0, clickCount = m_clickCount });
 		Host.RunFrame();
 		Host.QueueInput(new HostInput { type = HostInputType.MouseUp, position = position, button = 0, clickCount = m_clickCount });
@@ -221,12 +221,22 @@ public class Commands
 		case "move": type = HostInputType.MouseMove; break;
 		default: throw new FormatException("mouse down, move or up");
 		}
+		if (type != HostInputType.MouseMove) MoveTo(position);
 		m_mouse = position;
 		Host.QueueInput(new HostInput { type = type, position = position, button = button, clickCount = 1 });
 		Host.RunFrame();
 		if (type == HostInputType.MouseUp) {
 			Frames(1);
 		}
+	}
+
+	/// <summary>A real mouse reaches a point before it presses or lets go there: the pointer moves in a frame of its own.</summary>
+	private void MoveTo(Vector2 position)
+	{
+		if (position == m_mouse) return;
+		m_mouse = position;
+		Host.QueueInput(new HostInput { type = HostInputType.MouseMove, position = position });
+		Host.RunFrame();
 	}
 
 	/// <summary>Active scene objects that can be clicked: name, world position, point on screen.</summary>

@@ -3,8 +3,8 @@
  * directory at first, then the last one used) with its subfolders and the files that match the
  * selection patterns; a click enters a folder or picks a file, and a folder typed into the path
  * field is entered once it exists. Select (File, Directory) or Save (SaveFile) answers the picked
- * file, the current folder joined with the typed name, or the current folder; Cancel answers
- * string.Empty.
+ * file, the current folder joined with the typed name, or the current folder, and is disabled
+ * while the path field shows another folder; Cancel answers string.Empty.
  */
 using System;
 using System.IO;
@@ -121,7 +121,7 @@ public class FileBrowser
 			m_callback(string.Empty);
 		}
 		bool enabled = GUI.enabled;
-		GUI.enabled = enabled && ChosenPath != null;
+		GUI.enabled = enabled && ChosenPath != null && m_directoryInput == m_directory;
 		if (GUILayout.Button(m_type == FileBrowserType.SaveFile ? "Save" : "Select", GUILayout.ExpandWidth(false))) {
 			m_callback(ChosenPath);
 		}

@@ -83,6 +83,12 @@ public class FilesTests
 		s.Run("frames 1").Run(Browse(s.Folder)).Run("click maps", "click Select");
 		Assert.Equal(sub, answer);
 
+		// A typed folder that doesn't exist is not answered by the last one that did.
+		FileBrowserUi.Display("Pick", p => answer = p, FileBrowserType.Directory, string.Empty);
+		s.Run("frames 1").Run(Browse(Path.Combine(sub, "missing")));
+		Assert.False(s.Control("Select").Enabled);
+		s.Run("click Cancel");
+
 		FileBrowserUi.Display("Pick", p => answer = p, FileBrowserType.File, ".png");
 		s.Run("frames 1");
 		Assert.False(s.Control("Select").Enabled);

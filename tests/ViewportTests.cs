@@ -131,6 +131,11 @@ public class ViewportTests
 		s.Run("click Move");
 		Assert.Equal(InteractTool.Move, InteractTools.Active);
 
+		// A click, or a press and release, on a handle away from the pointer drags nothing.
+		string x = At(Handle("MoveWidget", "X"));
+		s.Run("click " + x, "mouse move 600 700", "mouse down " + x, "mouse up " + x);
+		Assert.Equal(new Vector3(3, 0, 0), add.transform.position);
+
 		// World: the X handle points along world X, and a drag moves the field along it only.
 		Drag(s, At(Handle("MoveWidget", "X")), At(Handle("MoveWidget", "X"), 40, 0));
 		Assert.Equal(3.7f, add.transform.position.x, 4);
