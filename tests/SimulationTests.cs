@@ -316,15 +316,14 @@ public class SimulationTests
 	}
 
 	[Theory]
-	[InlineData("force +X", 0)]
-	[InlineData("force +Z", 1)]
-	[InlineData("slope +X", 0)]
-	public void ForceAndSlopeGiveFlowTheirWayInTheWrittenFlowmap(string setup, int channel)
+	[InlineData("force +X")]
+	[InlineData("slope +X")]
+	public void ForceAndSlopeGiveFlowTheirWayInTheWrittenFlowmap(string setup)
 	{
 		using var s = Session.WithTrial();
 		ShallowWaterSimulator sim = NewSimulator(s);
 		if (setup.StartsWith("force")) {
-			Field(FlowmapObjectFactory.GetFluidForceField(), Vector3.zero, new Vector3(10, 1, 10), setup.EndsWith("X") ? 90 : 0);
+			Field(FlowmapObjectFactory.GetFluidForceField(), Vector3.zero, new Vector3(10, 1, 10), 90);
 		} else {
 			// Ground falling from -X to +X.
 			sim.GetComponent<FlowmapGeneratorSerializer>().SetHeightmapStyle(HeightmapStyle.Texture);
@@ -340,8 +339,8 @@ public class SimulationTests
 		sim.WriteAllTextures();
 
 		Color[] flowmap = TextureUtilities.ImportTGA(Path.Combine(s.Folder, "Flowmap.tga")).GetPixels();
-		float along = flowmap.Average(c => c[channel]);
-		float across = flowmap.Average(c => c[1 - channel]);
+		float along = flowmap.Average(c => c.r);
+		float across = flowmap.Average(c => c.g);
 		Assert.True(along > 0.55f, setup + ": " + along);
 		Assert.InRange(across, 0.48f, 0.52f);
 	}

@@ -11,8 +11,6 @@ namespace UnityEngine
 
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
 
 		// pixelRect follows the screen size from the normalized viewport rectangle.
 		public Rect pixelRect {
@@ -47,16 +45,10 @@ namespace UnityEngine
 		{
 			Vector3 v = ToCameraSpace(position);
 			Rect r = pixelRect;
-			float nx, ny;
-			if (orthographic) {
-				nx = v.x / (orthographicSize * aspect);
-				ny = v.y / orthographicSize;
-			} else {
-				float t = TanHalfFov;
-				float z = v.z == 0f ? 1e-6f : v.z;
-				nx = v.x / (z * t * aspect);
-				ny = v.y / (z * t);
-			}
+			float t = TanHalfFov;
+			float z = v.z == 0f ? 1e-6f : v.z;
+			float nx = v.x / (z * t * aspect);
+			float ny = v.y / (z * t);
 			return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, v.z);
 		}
 
@@ -66,8 +58,6 @@ namespace UnityEngine
 			float nx = (position.x - r.x) / r.width * 2f - 1f;
 			float ny = (position.y - r.y) / r.height * 2f - 1f;
 			float z = position.z;
-			if (orthographic)
-				return FromCameraSpace(new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, z));
 			float t = TanHalfFov;
 			return FromCameraSpace(new Vector3(nx * t * aspect * z, ny * t * z, z));
 		}
@@ -76,7 +66,6 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			if (orthographic) return new Ray(near, transform.forward);
 			return new Ray(near, near - transform.position);
 		}
 	}
@@ -87,7 +76,6 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public int triangleIndex { get; internal set; }
 		public Collider collider { get { return m_collider; } }
 	}
 
@@ -172,7 +160,6 @@ namespace UnityEngine
 			Vector3[] world = new Vector3[verts.Length];
 			for (int i = 0; i < verts.Length; i++) world[i] = l2w.MultiplyPoint3x4(verts[i]);
 			float best = float.PositiveInfinity;
-			int bestTri = -1;
 			Vector3 bestNormal = Vector3.zero;
 			Vector3 o = ray.origin, d = ray.direction;
 			for (int t = 0; t + 2 < tris.Length; t += 3) {
@@ -191,15 +178,13 @@ namespace UnityEngine
 				float dist = Vector3.Dot(e2, q) * inv;
 				if (dist < 0f || dist > maxDistance || dist >= best) continue;
 				best = dist;
-				bestTri = t / 3;
 				Vector3 n = Vector3.Cross(e1, e2).normalized;
 				bestNormal = Vector3.Dot(n, d) > 0f ? -n : n;
 			}
-			if (bestTri < 0) return false;
+			if (float.IsPositiveInfinity(best)) return false;
 			hit.distance = best;
 			hit.point = ray.GetPoint(best);
 			hit.normal = bestNormal;
-			hit.triangleIndex = bestTri;
 			return true;
 		}
 	}

@@ -42,23 +42,12 @@ namespace UnityEngine
 
 	public class YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float m_seconds;
-		public WaitForSeconds(float seconds) { m_seconds = seconds; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
 		internal IEnumerator m_routine;
 		internal bool m_done;
 		internal int m_resumeFrame;
-		internal float m_resumeTime = float.NegativeInfinity;
-		internal Coroutine m_waitFor;
-		internal bool m_endOfFrame;
 		internal Coroutine() { }
 	}
 
@@ -79,7 +68,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Vector3 m_localPosition = Vector3.zero;
 		Quaternion m_localRotation = Quaternion.identity;
@@ -119,9 +108,6 @@ namespace UnityEngine
 
 		static float SafeDiv(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public Transform root {
-			get { Transform t = this; while ((object)t.m_parent != null) t = t.m_parent; return t; }
-		}
 		// A child by name, or a path of names separated by '/'.
 		public Transform Find(string name)
 		{
@@ -134,7 +120,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }

@@ -43,14 +43,13 @@ namespace UnityEngine
 
 			foreach (MonoBehaviour b in StartPending())
 				if (b.m_live && !b.m_destroyed) MessageDispatch.Call(b, "Update");
-			Engine.ResumeCoroutines(false);
+			Engine.ResumeCoroutines();
 			foreach (MonoBehaviour b in StartPending())
 				if (b.m_live && !b.m_destroyed) MessageDispatch.Call(b, "LateUpdate");
 
 			StartPending();
 			RunGui(GuiBehaviours(), null);
 
-			Engine.ResumeCoroutines(true);
 			Engine.EndOfFrame();
 			Time.AdvanceFrame();
 		}
@@ -362,23 +361,15 @@ namespace UnityEngine
 				Debug.LogException(e, co.m_owner);
 				return;
 			}
-			co.m_waitFor = null;
-			co.m_endOfFrame = false;
-			co.m_resumeTime = float.NegativeInfinity;
 			co.m_resumeFrame = Time.frameCount + 1;
-			if (yielded is Coroutine other) { co.m_waitFor = other; co.m_resumeFrame = Time.frameCount; }
-			else if (yielded is WaitForSeconds w) co.m_resumeTime = Time.time + w.m_seconds;
-			else if (yielded is WaitForEndOfFrame) { co.m_endOfFrame = true; co.m_resumeFrame = Time.frameCount; }
 		}
 
-		internal static void ResumeCoroutines(bool endOfFrame)
+		internal static void ResumeCoroutines()
 		{
 			foreach (Coroutine co in s_coroutines.ToArray()) {
 				if (co.m_done) continue;
 				if (co.m_owner.m_destroyed || !co.m_owner.gameObject.activeInHierarchy) { co.m_done = true; continue; }
-				if (co.m_endOfFrame != endOfFrame) continue;
-				if ((object)co.m_waitFor != null && !co.m_waitFor.m_done) continue;
-				if (Time.frameCount < co.m_resumeFrame || Time.time < co.m_resumeTime) continue;
+				if (Time.frameCount < co.m_resumeFrame) continue;
 				Step(co);
 			}
 			s_coroutines.RemoveAll(c => c.m_done);

@@ -50,7 +50,7 @@ namespace UnityEngine
 			GameObject go = target as GameObject;
 			if ((object)go == null && target is Component c) go = c.gameObject;
 			if ((object)go == null) return;
-			go.transform.root.gameObject.m_dontDestroyOnLoad = true;
+			go.m_dontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original)

@@ -1,4 +1,4 @@
-// Stand-in for the Vectrosity line-drawing library's VectorLine: keeps its points and settings, draws nothing.
+// Stand-in for the Vectrosity line-drawing library's VectorLine: keeps its points, material, layer and state, draws nothing.
 using UnityEngine;
 
 namespace Vectrosity
@@ -10,17 +10,13 @@ namespace Vectrosity
 
 		public VectorLine(string name, Vector3[] points, Material material, float width)
 		{
-			this.name = name;
 			m_points = points ?? new Vector3[0];
 			m_worldPoints = (Vector3[])m_points.Clone();
 			this.material = material;
-			lineWidth = width;
 			active = true;
 		}
 
-		public string name { get; set; }
 		public Material material { get; set; }
-		public float lineWidth { get; set; }
 		public int layer { get; set; }
 		public bool active { get; set; }
 
