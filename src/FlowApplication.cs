@@ -2,9 +2,10 @@
  * Coordinates the editor's session as one persistent object that other code reaches through static
  * members. The unsaved-changes flag drives every prompt: new, load and quit all ask to save first
  * when it is set. Answering Save parks the chosen continuation in OnFinishedSaving, where it runs
- * once the serializer reports that save done; a cancelled browser or overwrite question drops it. New and load both reload the current Unity level and then re-find the
- * scene's panels, which are recreated by the reload. The object also starts the online version
- * check, resets simulators when the window is resized, and tracks window focus.
+ * once the serializer reports that save done; a cancelled browser or overwrite question drops it.
+ * New and load both reload the current Unity level and then re-find the scene's panels, which are
+ * recreated by the reload. The object also starts the online version check, resets simulators
+ * when the window is resized, and tracks window focus.
  */
 using UnityEngine;
 using System.Collections;
@@ -39,7 +40,7 @@ public class FlowApplication : MonoBehaviour
 			// carries on into it; Don't Save runs the same action directly.
 			PopupDialog.GetYesNoCancelPopup("Save scene?",
 				"Do you want to save the current unsaved scene?",
-				"Save", "Cancel", "Don't Save", delegate { Instance.OnFinishedSaving = Instance.ConfirmedNewScene; SaveScene(); }, Instance.ConfirmedNewScene);
+				"Save", "Cancel", "Don't Save", SaveSceneThen(Instance.ConfirmedNewScene), Instance.ConfirmedNewScene);
 			
 		} else {
 			Instance.ConfirmedNewScene();
@@ -58,6 +59,12 @@ public class FlowApplication : MonoBehaviour
 		}
 	}
 	
+	/// <summary>The prompt's Save answer: the continuation waits for this save only.</summary>
+	private static ConfirmCallback SaveSceneThen(VoidEvent next)
+	{
+		return delegate { Instance.OnFinishedSaving = next; SaveScene(); };
+	}
+	
 	public static void SaveSceneAs()
 	{
 		FileBrowserUi.Display("Save Scene As", Instance.SaveSceneAsCallback, FileBrowserType.SaveFile, ".flow");
@@ -70,7 +77,7 @@ public class FlowApplication : MonoBehaviour
 			// instead of clearing the scene.
 			PopupDialog.GetYesNoCancelPopup("Save scene?",
 				"Do you want to save the current unsaved scene?",
-				"Save", "Cancel", "Don't Save", delegate { Instance.OnFinishedSaving = Instance.BrowseForSceneToLoad; SaveScene(); }, Instance.BrowseForSceneToLoad);
+				"Save", "Cancel", "Don't Save", SaveSceneThen(Instance.BrowseForSceneToLoad), Instance.BrowseForSceneToLoad);
 		} else {
 			Instance.BrowseForSceneToLoad();
 		}
@@ -81,7 +88,7 @@ public class FlowApplication : MonoBehaviour
 		if (Instance.m_changedSinceLastSave) {
 			PopupDialog.GetYesNoCancelPopup("Save file?",
 				"Do you want to save the current unsaved scene before quiting?",
-				"Save", "Cancel", "Don't Save",	delegate { Instance.OnFinishedSaving = Instance.ConfirmedQuit; SaveScene(); }, Instance.ConfirmedQuit);
+				"Save", "Cancel", "Don't Save",	SaveSceneThen(Instance.ConfirmedQuit), Instance.ConfirmedQuit);
 		} else {
 			Instance.ConfirmedQuit();
 		}
