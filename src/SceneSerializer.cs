@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -10,6 +11,21 @@ public class SceneData
   public SerializableObjectData[] serializableObjects;
   public object[] textureLibrary;
   public object[] meshLibrary;
+}
+
+/// <summary>
+/// Lets a scene file name only the types that a saved scene holds: the scene data, the objects'
+/// data and the program's own enums among their values. Any other type stops the load.
+/// </summary>
+public sealed class SceneFileBinder : SerializationBinder
+{
+  public override System.Type BindToType(string assemblyName, string typeName)
+  {
+    System.Type type = typeof(SceneData).Assembly.GetType(typeName);
+    if(type == typeof(SceneData) || type == typeof(SerializableObjectData) || (type != null && type.IsEnum))
+      return type;
+    throw new SerializationException("A scene file can't hold the type " + typeName);
+  }
 }
 
 public class SceneSerializer : MonoBehaviour
@@ -111,6 +127,7 @@ public class SceneSerializer : MonoBehaviour
 
     FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
     BinaryFormatter formatter = new BinaryFormatter();
+    formatter.Binder = new SceneFileBinder();
 
     m_serializableObjects.Clear();
     SceneData sceneData = null;

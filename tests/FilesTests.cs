@@ -2,6 +2,7 @@
 // browser (job 13) and scene files (job 14). Every file is made at run time in the session's folder.
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 
@@ -288,5 +289,20 @@ public class FilesTests
 		Assert.Equal(Color.red, ((Texture2D)falloff.Texture).GetPixel(0, 0));
 		Assert.Equal(15, GameObject.Find("shapes").GetComponent<MeshFilter>().sharedMesh.triangles.Length);
 		Assert.Equal(Path.Combine(moved, "shapes.obj"), MeshLibrary.Meshes.Single().FilePath);
+	}
+
+	/// <summary>A scene file that holds a type the program's scenes don't hold is not loaded.</summary>
+	[Fact]
+	public void SceneFiles_OpenRefusesAFileHoldingOtherTypes()
+	{
+		using Session s = Session.WithTrial();
+		s.Run("click Generator");
+		SerializableObjectData data = GameObject.Find("Flowmap Generator").GetComponent<SerializableObject>().GetSerializedData();
+		data.AddData("note", new System.Version(1, 2));
+		using (FileStream file = File.Create(Path.Combine(s.Folder, "other.flow"))) {
+			new BinaryFormatter().Serialize(file, new SceneData { serializableObjects = new[] { data }, textureLibrary = new object[0], meshLibrary = new object[0] });
+		}
+		s.Run("key ctrl+n", "click Don't Save", "frames 2", "key ctrl+o").Run(Browse(s.Folder)).Run("click other.flow", "click Select", "frames 10");
+		Assert.Null(GameObject.Find("Flowmap Generator"));
 	}
 }
