@@ -254,9 +254,12 @@ public class MeshLibrary : MonoBehaviour
 
     private void ReimportAllAssets()
     {
-        for (int i = 0; i < m_loadedMeshes.Count; i++)
+        // A reimport removes the old entry and appends the new one, so the loop walks a copy; an
+        // entry already reimported with another of its file is destroyed, has no path and is skipped.
+        var meshes = m_loadedMeshes.ToArray();
+        for (int i = 0; i < meshes.Length; i++)
         {
-            ReimportAsset(m_loadedMeshes[i]);
+            ReimportAsset(meshes[i]);
         }
     }
 
@@ -264,12 +267,16 @@ public class MeshLibrary : MonoBehaviour
     {
         if(!string.IsNullOrEmpty(asset.FilePath))
         {
-            for(int i = 0; i < m_loadedMeshes.Count; i++)
+            // The path and the list are kept first: each reimport destroys the old asset, which
+            // clears its path, and moves its entry to the end of the list.
+            string path = asset.FilePath;
+            var meshes = m_loadedMeshes.ToArray();
+            for(int i = 0; i < meshes.Length; i++)
             {
                 // Every loaded asset sharing this file path is reimported under its own Guid.
-                if(m_loadedMeshes[i].FilePath == asset.FilePath)
+                if(meshes[i].FilePath == path)
                 {
-                    if (!File.Exists(asset.FilePath))
+                    if (!File.Exists(path))
                     {
                         // A missing file stores the asset and opens a browser for a replacement,
                         // which stops this reimport.
@@ -278,7 +285,7 @@ public class MeshLibrary : MonoBehaviour
                         return;
                     }
 
-                    DoImportMesh(m_loadedMeshes[i].Guid, m_loadedMeshes[i].Name, m_loadedMeshes[i].FilePath);
+                    DoImportMesh(meshes[i].Guid, meshes[i].Name, meshes[i].FilePath);
                 }
             }
         }

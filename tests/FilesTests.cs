@@ -71,6 +71,27 @@ public class FilesTests
 		Assert.Equal(2, Object.FindObjectsOfType(typeof(MeshObjectSerializer)).Length);
 	}
 
+	/// <summary>Reimport All and Reimport reread each loaded mesh once, those sharing a file too.</summary>
+	[Fact]
+	public void MeshLibrary_ReimportRereadsEveryMeshOnce()
+	{
+		using Session s = Session.WithTrial();
+		string a = Path.Combine(s.Folder, "a.obj"), b = Path.Combine(s.Folder, "b.obj");
+		File.WriteAllText(a, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+		File.WriteAllText(b, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+		MeshLibrary.ImportMeshAtPath(a);
+		MeshLibrary.ImportMeshAtPath(b);
+		File.WriteAllText(a, QuadAndPentagon);
+		File.WriteAllText(b, QuadAndPentagon);
+		MeshLibrary.ReimportAll();
+		Assert.Equal(new[] { 9, 9 }, MeshLibrary.Meshes.Select(m => m.Mesh.vertexCount));
+
+		MeshLibrary.ImportMeshAtPath(a);
+		File.WriteAllText(a, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+		MeshLibrary.Reimport(MeshLibrary.Meshes[0]);
+		Assert.Equal(new[] { (b, 9), (a, 3), (a, 3) }, MeshLibrary.Meshes.Select(m => (m.FilePath, m.Mesh.vertexCount)));
+	}
+
 	[Fact]
 	public void FileBrowserUi_TypedFolderPickedFileAndCancelReachCaller()
 	{
