@@ -259,6 +259,14 @@ public class SaveableObject : MonoBehaviour
 		{
 			case System.Reflection.MemberTypes.Field:
 				value = (memberInfo as FieldInfo).GetValue(obj);
+				// A List<> field is handed on as an array of its elements, so it is saved like one.
+				if (value is System.Collections.ICollection && (memberInfo as FieldInfo).FieldType.IsGenericType &&
+					(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					Array array = Array.CreateInstance((memberInfo as FieldInfo).FieldType.GetGenericArguments()[0], ((System.Collections.ICollection)value).Count);
+					((System.Collections.ICollection)value).CopyTo(array, 0);
+					value = array;
+				}
 				break;
 			case System.Reflection.MemberTypes.Property:
 				value = (memberInfo as PropertyInfo).GetValue(obj, null);
@@ -272,6 +280,12 @@ public class SaveableObject : MonoBehaviour
 		switch (memberInfo.MemberType)
 		{
 			case System.Reflection.MemberTypes.Field:
+				// A List<> field takes back the array of elements that it was saved as.
+				if (val is Array && (memberInfo as FieldInfo).FieldType.IsGenericType &&
+					(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					val = Activator.CreateInstance((memberInfo as FieldInfo).FieldType, new object[] { val });
+				}
 				(memberInfo as FieldInfo).SetValue(obj, val);
 				break;
 			case System.Reflection.MemberTypes.Property:
@@ -315,10 +329,12 @@ public class SaveableObject : MonoBehaviour
 					}
 					else
 					{
+						// A List<> field is saved like an array of its element type.
 						if ((memberInfo as FieldInfo).FieldType.IsGenericType &&
 							(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
 						{
 							memberType = (memberInfo as FieldInfo).FieldType.GetGenericArguments()[0];
+							isArray = true;
 							break;
 						}
 						memberType = (memberInfo as FieldInfo).FieldType;
@@ -626,6 +642,14 @@ public class SaveableObject : MonoBehaviour
 					}
 					else
 					{
+						// A List<> field was saved like an array of its element type.
+						if ((memberInfo as FieldInfo).FieldType.IsGenericType &&
+							(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
+						{
+							memberType = (memberInfo as FieldInfo).FieldType.GetGenericArguments()[0];
+							isArray = true;
+							break;
+						}
 						memberType = (memberInfo as FieldInfo).FieldType;
 					}
 					break;
@@ -676,6 +700,12 @@ public class SaveableObject : MonoBehaviour
 
 					for (int i = 0; i < go.Length; i++)
 					{
+						// An empty id is a slot that was empty when saved.
+						if (multiData[i] == string.Empty)
+						{
+							go[i] = null;
+							continue;
+						}
 						SaveableObject o = SaveableObjectManager.GetSaveableObject(multiData[i]);
 						if (o == null)
 						{

@@ -1,5 +1,6 @@
 // Public calls tested directly: SaveableObject / SaveableObjectManager (job 22), Geometry and
 // Popup.List (job 23).
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
@@ -18,6 +19,9 @@ namespace Tests
 		public GameObject target;
 		public Transform anchor;
 		public Vector3[] path;
+		public GameObject[] crowd;
+		public List<Vector3> trail;
+		public List<GameObject> group;
 		public int Fixed { get { return 3; } }
 	}
 
@@ -101,6 +105,29 @@ public class PublicApiTests
 		s.Run("frames 1");
 		Assert.Null(SaveableObjectManager.GetSaveableObject(other.Guid));
 		Assert.Equal(2, SaveableObjectManager.GetSaveableObjects().Length);
+	}
+
+	/// <summary>An empty slot of a GameObject array and lists of vectors and GameObjects come back as saved.</summary>
+	[Fact]
+	public void SaveableObject_RestoresEmptyArraySlotsAndLists()
+	{
+		using Session s = Session.WithTrial();
+		SaveableObject source = new GameObject("source", typeof(SaveableObject), typeof(Tests.Keeper)).GetComponent<SaveableObject>();
+		SaveableObject copy = new GameObject("copy", typeof(SaveableObject), typeof(Tests.Keeper)).GetComponent<SaveableObject>();
+		foreach (SaveableObject o in new[] { source, copy }) {
+			foreach (string variable in new[] { "crowd", "trail", "group" }) o.AddSavedVariable(variable, "Tests.Keeper");
+		}
+		s.Run("frames 1");
+		Tests.Keeper k = source.GetComponent<Tests.Keeper>();
+		k.crowd = new[] { copy.gameObject, null };
+		k.trail = new List<Vector3> { Vector3.up, Vector3.one };
+		k.group = new List<GameObject> { copy.gameObject };
+
+		Assert.True(copy.Deserialize(source.Serialize()));
+		Tests.Keeper c = copy.GetComponent<Tests.Keeper>();
+		Assert.Equal(k.crowd, c.crowd);
+		Assert.Equal(k.trail, c.trail);
+		Assert.Equal(k.group, c.group);
 	}
 
 	[Fact]
