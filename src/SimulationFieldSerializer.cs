@@ -26,10 +26,14 @@ public class SimulationFieldSerializer : SerializableObject {
 
         field.strength = data.GetData<float>("strength");
         falloffTextureAsset = SerializableObjectData.GetTextureAsset(data.GetData<string>("falloff"));
+        // A guid that the library no longer holds falls back to the "None" entry, as in OnAssetChanged.
+        if (falloffTextureAsset == null) falloffTextureAsset = TextureLibrary.GetTextureAsset(null);
         field.falloffTexture = falloffTextureAsset.Texture as Texture2D;
     }
 
     public override void OnAssetChanged(AssetData asset) {
+        // A falloff cleared in the inspector (null) has no asset to follow.
+        if (falloffTextureAsset == null) return;
         TextureAsset textureAsset = (TextureAsset) asset;
         if (textureAsset != null && textureAsset.Guid == falloffTextureAsset.Guid) {
             falloffTextureAsset = textureAsset;

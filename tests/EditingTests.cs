@@ -169,6 +169,25 @@ public class EditingTests
 		Assert.Equal(0, rock.layer);
 	}
 
+	/// <summary>Undo of a field whose falloff texture has left the library gives it None; a cleared falloff passes over asset changes.</summary>
+	[Fact]
+	public void FieldFalloffGoneFromTheLibraryUndoesToNone()
+	{
+		using var s = Session.WithTrial();
+		File.WriteAllBytes(Path.Combine(s.Folder, "red.png"), new Texture2D(2, 2).EncodeToPNG());
+		s.Run("click Fluid Add", "click Soft Circle", "click Import", "click Up +1", "type " + s.Folder, "click red.png", "click Select", "click Select");
+		Edit(s, "Strength +1", "2");
+		s.Run("click Window", "click Texture Browser", "click red", "click Remove", "click x", "frames 2");
+		ClickOn(s, Host.DrawnControls.Last(c => c.Text == "x"));
+		s.Run("key ctrl+z", "key ctrl+z");
+		SimulationFieldSerializer field = All<SimulationFieldSerializer>().Single();
+		Assert.Equal((1f, "None"), (field.GetComponent<FluidAddField>().strength, field.falloffTextureAsset.Name));
+
+		field.falloffTextureAsset = null;
+		field.OnAssetChanged(TextureLibrary.Textures[0]);
+		Assert.Null(field.falloffTextureAsset);
+	}
+
 	[Fact]
 	public void UndoDuplicateAndDeleteThroughMenuRibbonAndKeys()
 	{
