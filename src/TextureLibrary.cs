@@ -126,9 +126,9 @@ public class TextureLibrary : MonoBehaviour
         Instance.DoReimport(asset);
     }
 
-    public static void ReimportRaw(TextureAsset asset, int height, int width, ByteOrder byteOrder)
+    public static void ReimportRaw(TextureAsset asset, int width, int height, ByteOrder byteOrder)
     {
-        Instance.DoReimportRaw(asset, height, width, byteOrder);
+        Instance.DoReimportRaw(asset, width, height, byteOrder);
     }
 
     public static void Remove(TextureAsset asset)
@@ -395,8 +395,8 @@ public class TextureLibrary : MonoBehaviour
     private void DoReimportAll()
     {  
         // A reimport replaces the entry in the same slot, so the count does not change during the
-        // loop; entries with an empty path are skipped by DoReimport, raw entries (which need their
-        // size and byte order) here.
+        // loop; entries with an empty path are skipped by DoReimport, raw entries (which the browser
+        // reimports one by one) here.
         for(int i=0;i<m_loadedTextures.Count;i++)
         {
             if (!m_loadedTextures[i].IsRaw) Reimport(m_loadedTextures[i]);
@@ -405,10 +405,12 @@ public class TextureLibrary : MonoBehaviour
 
     private void DoReimport(TextureAsset asset)
     {
-        // Reload the texture based on file path (in case we changed it on disk)
+        // Reload the texture based on file path (in case we changed it on disk); a raw entry is
+        // read again with its own size and byte order.
         if(asset.FilePath != string.Empty)
         {
-            ImportTexture(asset.Guid, asset.Name, asset.FilePath);
+            if (asset.IsRaw) ImportRawTexture(asset.Guid, asset.Name, asset.FilePath, asset.RawWidth, asset.RawHeight, asset.RawByteOrder);
+            else ImportTexture(asset.Guid, asset.Name, asset.FilePath);
         }
     }
 

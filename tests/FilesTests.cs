@@ -194,6 +194,22 @@ public class FilesTests
 		Assert.DoesNotContain(TextureLibrary.Textures, t => t.Name == "red");
 	}
 
+	/// <summary>Reimport keeps a RAW entry raw at its size; ReimportRaw takes the width, then the height.</summary>
+	[Fact]
+	public void TextureLibrary_RawReimportKeepsRawAndSize()
+	{
+		using Session s = Session.WithTrial();
+		File.WriteAllBytes(Path.Combine(s.Folder, "h.raw"), new byte[2 * 4 * 2]);
+		TextureLibrary.ImportRawTextureAtPath(Path.Combine(s.Folder, "h.raw"), 2, 4, ByteOrder.PC);
+		TextureLibrary.Reimport(TextureLibrary.Textures.Last());
+		TextureAsset h = TextureLibrary.Textures.Last();
+		Assert.Equal((true, 2, 4), (h.IsRaw, h.Texture.width, h.Texture.height));
+
+		TextureLibrary.ReimportRaw(h, width: 4, height: 2, byteOrder: ByteOrder.PC);
+		h = TextureLibrary.Textures.Last();
+		Assert.Equal((4, 2), (h.Texture.width, h.Texture.height));
+	}
+
 	/// <summary>A field's Falloff opens the browser: Cancel keeps, double-click and Select pick, x picks the selected one.</summary>
 	[Fact]
 	public void FalloffField_TextureBrowser_CancelDoubleClickSelectAndClose()
