@@ -167,6 +167,8 @@ public class TextureBrowser : MonoBehaviour
 
 		if (GUILayout.Button("Import 16bit RAW", GUILayout.ExpandWidth(false)))
 		{
+			// A new import replaces nothing, whatever an earlier Replace Missing left behind.
+			m_rawAssetToReplace								= null;
 			FileBrowserUi.Display("Import Texture", ImportRawTexture, FileBrowserType.File, ".raw");
 		}
 
@@ -347,9 +349,8 @@ public class TextureBrowser : MonoBehaviour
 		if (!string.IsNullOrEmpty(path))
 		{
 			TextureLibrary.ImportTextureAtPath(path);
+			m_selectedTexture								= TextureLibrary.Textures[TextureLibrary.Textures.Length - 1];
 		}
-
-		m_selectedTexture									= TextureLibrary.Textures[TextureLibrary.Textures.Length - 1];
 	}
 
 	private void ReplaceTexture(string path)

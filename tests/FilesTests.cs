@@ -194,6 +194,27 @@ public class FilesTests
 		Assert.DoesNotContain(TextureLibrary.Textures, t => t.Name == "red");
 	}
 
+	/// <summary>A cancelled Import keeps the selection; a cancelled Replace Missing leaves the next RAW import an import.</summary>
+	[Fact]
+	public void TextureBrowser_CancelledImportOrReplaceChangesNothing()
+	{
+		using Session s = Session.WithTrial();
+		string gone = Path.Combine(s.Folder, "gone.raw");
+		File.WriteAllBytes(Path.Combine(s.Folder, "red.png"), Solid(2, 2, Color.red).EncodeToPNG());
+		File.WriteAllBytes(Path.Combine(s.Folder, "h.raw"), new byte[8]);
+		File.WriteAllBytes(gone, new byte[8]);
+		TextureLibrary.ImportRawTextureAtPath(gone, 2, 2, ByteOrder.PC);
+		File.Delete(gone);
+		s.Run("click Window", "click Texture Browser", "click Import").Run(Browse(s.Folder)).Run("click red.png", "click Select");
+		ClickThumbnail(s, "Soft Circle");
+		s.Run("click Import", "click Cancel");
+		Assert.Equal("Soft Circle", s.Texts[System.Array.IndexOf(s.Texts, "Selected: ") + 1]);
+
+		ClickThumbnail(s, "gone");
+		s.Run("click Replace Missing", "click Cancel", "click Import 16bit RAW", "click h.raw", "click Select");
+		Assert.DoesNotContain("Replace", s.Texts);
+	}
+
 	/// <summary>Reimport keeps a RAW entry raw at its size; ReimportRaw takes the width, then the height.</summary>
 	[Fact]
 	public void TextureLibrary_RawReimportKeepsRawAndSize()
