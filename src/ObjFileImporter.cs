@@ -10,6 +10,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public class ObjFileImporter
@@ -21,8 +22,8 @@ public class ObjFileImporter
 	public static Mesh ReadFile (string path)
 	{
 		// Throws if the file does not exist; nothing is caught here, so read and parse errors
-		// reach the caller.
-		FileStream stream = File.Open (path, FileMode.Open);
+		// reach the caller, and the file is closed on the way out.
+		using FileStream stream = File.Open (path, FileMode.Open);
 		StreamReader sr = new StreamReader (stream);
 
 		var vertices = new List<Vector3> ();
@@ -33,9 +34,9 @@ public class ObjFileImporter
 		var chars = new char[]{ ' ' };
 		
 		while ((line = sr.ReadLine()) != null) {					
-			// Trim left and right sides and remove extra spaces and trailing new line characters
-			line = line.Trim (chars);
-			line = line.Replace ("  ", " ");
+			// Trim left and right sides and turn each run of spaces or tabs into one space
+			line = line.Trim ();
+			line = Regex.Replace (line, @"\s+", " ");
 			
 			// The first token picks the record type; a blank line or an unknown keyword matches no
 			// case and is skipped.
