@@ -79,7 +79,6 @@ public class SceneSerializer : MonoBehaviour
     StatusBar.PushMessage("Saving scene: " + path, 0.0f, 0.0f);
     StatusBar.SetProgress(0.01f);
 
-    FileStream stream = new FileStream (path, FileMode.Create, FileAccess.Write, FileShare.Write);
     BinaryFormatter bf = new BinaryFormatter();
 
     // remove any empty SerializableObject references
@@ -102,6 +101,9 @@ public class SceneSerializer : MonoBehaviour
     sceneData.textureLibrary = TextureLibrary.GetSerializedData(saveDir);
     sceneData.meshLibrary = MeshLibrary.GetSerializedData(saveDir);
 
+    // The file is opened only now, so a failure while gathering leaves the old one whole; the
+    // stream is closed on any way out.
+    using FileStream stream = new FileStream (path, FileMode.Create, FileAccess.Write, FileShare.Write);
     bf.Serialize(stream, sceneData);
     stream.Close ();
 
@@ -125,7 +127,8 @@ public class SceneSerializer : MonoBehaviour
     StatusBar.SetProgress(0.01f);
     yield return null;
 
-    FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+    // Closed on any way out, a file that fails to load too.
+    using FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
     BinaryFormatter formatter = new BinaryFormatter();
     formatter.Binder = new SceneFileBinder();
 
