@@ -240,11 +240,15 @@ public class SaveableObject : MonoBehaviour
 			return type;
 
 		// Get the name of the assembly (Assumption is that we are using
-		// fully-qualified type names)
+		// fully-qualified type names); a name without a dot names none
+		if( TypeName.IndexOf( '.' ) < 0 )
+			return null;
 		var assemblyName = TypeName.Substring( 0, TypeName.IndexOf( '.' ) );
 
-		// Attempt to load the indicated Assembly
-		var assembly = Assembly.Load( assemblyName );
+		// Attempt to load the indicated Assembly; one that can't be found holds no type
+		Assembly assembly;
+		try { assembly = Assembly.Load( assemblyName ); }
+		catch( System.IO.IOException ) { return null; }
 		if( assembly == null )
 			return null;
 
@@ -892,8 +896,14 @@ public class SaveableObject : MonoBehaviour
 				{
 					string id = (string)data.GetData(saveableObjectVariable.component + "." + saveableObjectVariable.name);
 
-					if (id == string.Empty || id == null)
+					if (id == null)
 						continue;
+					// An empty id is a reference that was empty when saved.
+					if (id == string.Empty)
+					{
+						SetMemberValue(memberInfo, c, null);
+						continue;
+					}
 
 					SaveableObject o = SaveableObjectManager.GetSaveableObject(id);
 					if (o == null)
@@ -913,8 +923,13 @@ public class SaveableObject : MonoBehaviour
 				{
 					string[] multiData = (string[])data.GetData(saveableObjectVariable.component + "." + saveableObjectVariable.name);
 
-					if (multiData[0] == string.Empty)
+					if (multiData == null)
 						continue;
+					if (multiData[0] == string.Empty)
+					{
+						SetMemberValue(memberInfo, c, null);
+						continue;
+					}
 
 					SaveableObject o = SaveableObjectManager.GetSaveableObject(multiData[0]);
 					if (o == null)
