@@ -383,7 +383,7 @@ public class TextureBrowser : MonoBehaviour
 
 		// File name.
 		string displayedPath								= m_rawImportPath;
-		if (displayedPath.Length > 92) displayedPath		= "..." + m_rawImportPath.Substring(0, 92);
+		if (displayedPath.Length > 92) displayedPath		= "..." + m_rawImportPath.Substring(m_rawImportPath.Length - 92);
 		GUILayout.Label(displayedPath);
 
 		// Width.
