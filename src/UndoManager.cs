@@ -121,6 +121,7 @@ public class UndoManager {
 		foreach (GameObject go in Instance.m_deletedGameObjects) {
 			UnityEngine.Object.Destroy(go);
 		}
+		Instance.m_deletedGameObjects.Clear();
 
 		Instance.m_undoStack.Clear();
 	}
@@ -196,11 +197,11 @@ public class UndoManager {
 
 public class GroupedUndoCommand : UndoCommand {
 	/// <summary>
-	/// Undoing the group runs each member's undo in the order the members were recorded.
+	/// Undoing the group runs its members' undos in reverse order, the last recorded first.
 	/// </summary>
 	public GroupedUndoCommand(UndoCommand[] undoCommands, string description) : base(() => {
-		foreach (var command in undoCommands){
-			command.UndoAction();
+		for (int i = undoCommands.Length - 1; i >= 0; i--){
+			undoCommands[i].UndoAction();
 		}
 	}, description) {
 		UndoActions = new Action[undoCommands.Length];

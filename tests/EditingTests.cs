@@ -223,6 +223,19 @@ public class EditingTests
 	}
 
 	[Fact]
+	public void UndoOfAGroupWithTwoEditsToOneObjectRestoresItsFirstState()
+	{
+		using var s = Session.WithTrial();
+		s.Run("click Fluid Add");
+		UndoManager.StartGroupedUndo("Two edits");
+		Edit(s, "Strength +1", "0.5");
+		Edit(s, "Strength +1", "0.25");
+		UndoManager.EndGroupedUndo();
+		s.Run("key ctrl+z");
+		Assert.Equal(1f, All<FluidAddField>().Single().strength);
+	}
+
+	[Fact]
 	public void PanelsCloseAndReopenAndRibbonTogglesHidePreviewsAndGizmos()
 	{
 		using var s = Session.WithTrial();
