@@ -113,7 +113,7 @@ public class RuntimeObjectSelection : MonoBehaviour {
 	}
 
 	void AddSelectedObject(SelectableObject selection) {
-		if ( selection != null ) {
+		if ( selection != null && !m_selectedObjects.Contains(selection) ) {
 			var newSelection = new SelectableObject[m_selectedObjects.Count + 1];
 			for (int i=0; i < m_selectedObjects.Count; i++) {
 				newSelection[i] = m_selectedObjects[i];
@@ -124,6 +124,8 @@ public class RuntimeObjectSelection : MonoBehaviour {
 	}
 
 	void AddSelectedObjects(SelectableObject[] selection) {
+		if ( selection != null )
+			selection = selection.Where( i => !m_selectedObjects.Contains(i) ).ToArray();
 		if ( selection != null && selection.Length > 0 ) {
 			var newSelection = new SelectableObject[m_selectedObjects.Count + selection.Length];
 			for (int i=0; i < m_selectedObjects.Count; i++) {
@@ -166,7 +168,7 @@ public class RuntimeObjectSelection : MonoBehaviour {
 
 	void Update() {
 
-		if ( InteractTools.UsingWidget || InteractTools.Locked ) {
+		if ( InteractTools.UsingWidget || InteractTools.Locked || !m_canSelect ) {
 			m_isSelecting = false;
 			return;
 		}
@@ -212,7 +214,7 @@ public class RuntimeObjectSelection : MonoBehaviour {
 				foreach (SelectableObject obj in Object.FindObjectsOfType(typeof(SelectableObject)) ) {
 					var camPos = RuntimeSceneCameraController.SceneCamera.WorldToScreenPoint(obj.transform.position);
 
-					if ( camPos.x > Mathf.Clamp( Mathf.Min(m_marqueeSelectStartPos.x, Input.mousePosition.x), FlowApplication.LayoutManager.ViewportRect.xMin, FlowApplication.LayoutManager.ViewportRect.xMax) ) {
+					if ( camPos.z > 0 && camPos.x > Mathf.Clamp( Mathf.Min(m_marqueeSelectStartPos.x, Input.mousePosition.x), FlowApplication.LayoutManager.ViewportRect.xMin, FlowApplication.LayoutManager.ViewportRect.xMax) ) {
 					if ( camPos.x < Mathf.Clamp( Mathf.Max(m_marqueeSelectStartPos.x, Input.mousePosition.x), FlowApplication.LayoutManager.ViewportRect.xMin, FlowApplication.LayoutManager.ViewportRect.xMax ) ) {
 					if ( camPos.y > Mathf.Clamp( Mathf.Min(m_marqueeSelectStartPos.y, Input.mousePosition.y), FlowApplication.LayoutManager.CameraViewportRect.yMin, FlowApplication.LayoutManager.CameraViewportRect.yMax) ) {
 					if ( camPos.y < Mathf.Clamp( Mathf.Max(m_marqueeSelectStartPos.y, Input.mousePosition.y), FlowApplication.LayoutManager.CameraViewportRect.yMin, FlowApplication.LayoutManager.CameraViewportRect.yMax) ) {					

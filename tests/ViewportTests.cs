@@ -117,6 +117,28 @@ public class ViewportTests
 	}
 
 	[Fact]
+	public void ShiftAddsOnlyUnselectedObjectsAndMarqueeSkipsObjectsBehindTheCamera()
+	{
+		using var s = ThreeObjects(out var generator, out var add, out var force);
+		Transform camera = RuntimeSceneCameraController.SceneCamera.transform;
+		force.transform.position = camera.position - 5 * camera.forward;
+		s.Run("frames 1", "click " + At(add), "mouse down " + At(add) + " left shift", "mouse up " + At(add) + " left shift");
+		Assert.Equal(new[] { add }, Selected);
+		Drag(s, "400 300", "820 500", "left shift");
+		Assert.Equal(new[] { add, generator }, Selected);
+	}
+
+	[Fact]
+	public void ViewportClicksAndMarqueeSelectNothingWhileSelectingIsOff()
+	{
+		using var s = ThreeObjects(out var generator, out var add, out var force);
+		RuntimeObjectSelection.CanSelect = false;
+		s.Run("click " + At(add));
+		Drag(s, "400 300", "820 500");
+		Assert.Equal(new[] { force }, Selected);
+	}
+
+	[Fact]
 	public void ToolKeysAndRibbonPickTheWidgetAndMoveDragsAlongAnAxisWithUndo()
 	{
 		using var s = ThreeObjects(out var generator, out var add, out var force);
