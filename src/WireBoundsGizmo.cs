@@ -108,6 +108,11 @@ public class WireBoundsGizmo : MonoBehaviour
                                new Vector3(-.5f, -.5f, .5f), new Vector3(.5f, -.5f, .5f),
                                new Vector3(.5f, -.5f, .5f), new Vector3(.5f, -.5f, -.5f),
                                new Vector3(.5f, -.5f, -.5f), new Vector3(-.5f, -.5f, -.5f),
+
+                               new Vector3(-.5f, .5f, -.5f), new Vector3(-.5f, -.5f, -.5f),  // sides
+                               new Vector3(-.5f, .5f, .5f), new Vector3(-.5f, -.5f, .5f),
+                               new Vector3(.5f, .5f, .5f), new Vector3(.5f, -.5f, .5f),
+                               new Vector3(.5f, .5f, -.5f), new Vector3(.5f, -.5f, -.5f),
                             };
 		}
 		else

@@ -83,6 +83,17 @@ public class SimulationTests
 		Assert.Equal(HeightmapStyle.Render, copy.GetComponent<FlowmapGeneratorSerializer>().heightmapStyle);
 	}
 
+	/// <summary>Wire bounds with height outline the whole box: each of its 8 corners ends 3 edges.</summary>
+	[Fact]
+	public void WireBoundsWithHeightJoinTopAndBottomCorners()
+	{
+		Host.Reset();
+		WireBoundsGizmo box = new GameObject("Box").AddComponent<WireBoundsGizmo>();
+		var lines = (Vector3[])typeof(WireBoundsGizmo).GetMethod("GetBounds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, null);
+		Assert.Equal(8, lines.Distinct().Count());
+		Assert.All(lines, corner => Assert.Equal(3, lines.Count(p => p.Equals(corner))));
+	}
+
 	[Fact]
 	public void RibbonFieldsLinkToEveryGenerator()
 	{
