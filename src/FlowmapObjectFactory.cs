@@ -366,7 +366,7 @@ public class FlowmapObjectFactory : MonoBehaviour
 		
 		MeshFilter filter = go.AddComponent<MeshFilter>();
 		MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-		renderer.material = Instance.defaultMeshMaterial;
+		renderer.material = Instance.defaultTerrainMaterial;
 		
 		SelectableObject selectable = go.AddComponent<SelectableObject>();
 		selectable.icon = Instance.meshIcon;

@@ -137,7 +137,7 @@ public class Widget : MonoBehaviour
 			transform.position = m_editingTransform.position;
 
 			if (InteractTools.Space == Space.Self)
-				transform.rotation = m_editingTransform.localRotation;
+				transform.rotation = m_editingTransform.rotation;
 			else
 				transform.rotation = Quaternion.identity;
 		}
