@@ -374,7 +374,7 @@ public class Inspector : MonoBehaviour
 		}
 
 		GUI.SetNextControlName("Float " + controlID);
-		string newFloatStr = GUILayout.TextField(editingControl == controlID ? editingTempValue : floatValue.ToString("f3"), GUILayout.Width(64));
+		string newFloatStr = GUILayout.TextField(editingControl == controlID ? editingTempValue : floatValue.ToString("f3", CultureInfo.InvariantCulture.NumberFormat), GUILayout.Width(64));
 
 		if (!multiplePerLine)
 		{
@@ -383,7 +383,7 @@ public class Inspector : MonoBehaviour
 
 		if (GUI.changed)
 		{
-			if (newFloatStr != floatValue.ToString("f3"))
+			if (newFloatStr != floatValue.ToString("f3", CultureInfo.InvariantCulture.NumberFormat))
 			{
 				bool isDecimalPoint = false;
 				string str = string.Empty;

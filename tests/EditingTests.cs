@@ -120,6 +120,16 @@ public class EditingTests
 		s.Run("type 7", "click 1200 60");
 		Assert.Equal(0f, t.position.y);
 		Assert.Equal("0.000", After("Position", 4).Text);
+
+		// A culture with a decimal comma leaves the drawn values as they are.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			s.Run("frames 2");
+			Assert.Equal(new Vector2(10f, 10f), t.GetComponent<FlowmapGenerator>().Dimensions);
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
