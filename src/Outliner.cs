@@ -99,7 +99,9 @@ public class Outliner : MonoBehaviour
 
         if (Event.current.type == EventType.MouseDown && Event.current.button == 0)
         {
-            if (FlowApplication.LayoutManager.OutlinerPosition.Contains(Event.current.mousePosition))
+            // The mouse is local to the area here; the header's top 23 pixels hold the close button.
+            if (new Rect(0f, 23f, FlowApplication.LayoutManager.OutlinerPosition.width,
+                         FlowApplication.LayoutManager.OutlinerPosition.height - 23f).Contains(Event.current.mousePosition))
             {
                 RuntimeObjectSelection.SetSelected((SelectableObject)null);
                 Event.current.Use();

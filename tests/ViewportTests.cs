@@ -73,7 +73,10 @@ public class ViewportTests
 		Assert.Equal(new[] { add, force }, Selected);
 		Assert.Contains(Host.DrawnControls, c => c.Kind == "TextField" && c.Text == "Fluid Force");
 
-		// Empty space in the outliner clears the selection, and the inspector empties.
+		// A click on the status bar under the outliner keeps it; empty space in the outliner clears
+		// the selection, and the inspector empties.
+		s.Run("click 125 790");
+		Assert.Equal(new[] { add, force }, Selected);
 		s.Run("click 125 500");
 		Assert.Empty(Selected);
 		Assert.DoesNotContain("Position", s.Texts);
