@@ -84,6 +84,9 @@ public class PopupDialog : MonoBehaviour
     public void Close()
     {
         FlowApplication.LayoutManager.SetPreviousActiveWindow();
+        // Destroy waits for the frame's end: a popup asked for before then gets a new dialog.
+        _instance = null;
+        gameObject.SetActive(false);
         Destroy(gameObject);
     }
 

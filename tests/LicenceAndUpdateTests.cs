@@ -140,6 +140,12 @@ public class LicenceAndUpdateTests
 		Assert.Contains("No updates found.", s.Texts);
 		Assert.Contains("Couldn't connect to sever to check for updates.", s.Texts);
 		Assert.DoesNotContain("Update Available", s.Texts);
+
+		// A dialog that a closing dialog's Ok opens stays up.
+		s.Run("click Ok");
+		PopupDialog.GetConfirmPopup("Updates", "First", "Ok", string.Empty, () => PopupDialog.GetConfirmPopup("Updates", "Second", "Ok", string.Empty, null));
+		s.Run("frames 1", "click Ok", "frames 2");
+		Assert.Contains("Second", s.Texts);
 	}
 
 	[Fact]
