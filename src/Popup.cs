@@ -24,10 +24,13 @@ public class Popup
                 }
                 break;
             case EventType.MouseUp:
+                if (GUIUtility.hotControl == controlId)
+                {
+                    GUIUtility.hotControl = 0;
+                }
                 if (showList)
                 {
                     done = true;
-                    callBack();
                 }
                 break;
         }
@@ -47,6 +50,8 @@ public class Popup
         }
         if (done)
         {
+            // Called once the selection grid has taken the picked entry.
+            callBack();
             showList = false;
         }
         return done;

@@ -31,10 +31,11 @@ namespace Tests
 		public int entry;
 		public int callbacks;
 		public int done;
+		public int seen = -1;
 
 		private void OnGUI()
 		{
-			if (Popup.List(new Rect(100, 100, 120, 20), ref showList, ref entry, new GUIContent("Pick"), new object[] { "a", "b", "c" }, "label", () => callbacks++)) {
+			if (Popup.List(new Rect(100, 100, 120, 20), ref showList, ref entry, new GUIContent("Pick"), new object[] { "a", "b", "c" }, "label", () => { callbacks++; seen = entry; })) {
 				done++;
 			}
 		}
@@ -155,7 +156,7 @@ public class PublicApiTests
 		Assert.False(Geometry.SphereCapsuleIntersectCheck(new Vector3(1, 1.5f, 0), 1f, a, b, 0.4f));
 	}
 
-	/// <summary>Pressing the button opens the list; releasing over an entry picks it, calls back once and closes.</summary>
+	/// <summary>Pressing the button opens the list; releasing over an entry picks it, calls back once with it picked and closes.</summary>
 	[Fact]
 	public void PopupList_PressOpensReleasePicksAndCloses()
 	{
@@ -172,7 +173,7 @@ public class PublicApiTests
 			Host.QueueInput(HostInput.MouseUp(150, 150));
 			Host.RunFrame();
 			Host.RunFrame();
-			Assert.Equal((false, 2, 1, 1), (user.showList, user.entry, user.callbacks, user.done));
+			Assert.Equal((false, 2, 1, 1, 2), (user.showList, user.entry, user.callbacks, user.done, user.seen));
 			Assert.DoesNotContain(Host.DrawnControls, c => c.Kind == "SelectionGrid");
 		} finally {
 			Host.Reset();
