@@ -67,6 +67,7 @@ public class TransformInspector
 			}
 		}
 		GUILayout.EndHorizontal();
+		GUI.enabled = enableAll;
 
 		GUILayout.EndVertical();
 

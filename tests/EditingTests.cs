@@ -61,6 +61,22 @@ public class EditingTests
 		s.Run("key ctrl+z");
 		Assert.Equal(0f, go.transform.position.x);
 		Assert.Equal("River", go.name);
+
+		// What is drawn after the transform fields is enabled again.
+		new GameObject("after", typeof(AfterTransformFields)).GetComponent<AfterTransformFields>().target = go.transform;
+		s.Run("frames 1");
+		Assert.True(s.Control("After").Enabled);
+	}
+
+	private class AfterTransformFields : MonoBehaviour
+	{
+		public Transform target;
+
+		private void OnGUI()
+		{
+			TransformInspector.DrawInspector(target);
+			GUILayout.Button("After");
+		}
 	}
 
 	[Fact]
