@@ -27,7 +27,7 @@ public class Inspector : MonoBehaviour
 	public bool Open
 	{
 		get { return m_open; }
-		set { m_open = true; }
+		set { m_open = value; }
 	}
 
 	private static string editingTempValue = string.Empty;
@@ -213,7 +213,7 @@ public class Inspector : MonoBehaviour
 					{
 						if (Event.current.button == 0)
 						{
-							if (!groupRect.Contains(Input.mousePosition))
+							if (!groupRect.Contains(Event.current.mousePosition))
 							{
 								openDropdownList = string.Empty;
 							}
@@ -369,7 +369,11 @@ public class Inspector : MonoBehaviour
 					editingControl = -1;
 					editingTempValue = string.Empty;
 				}
-				catch { }
+				catch
+				{
+					editingControl = -1;
+					editingTempValue = string.Empty;
+				}
 			}
 		}
 
