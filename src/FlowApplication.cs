@@ -392,7 +392,9 @@ public class FlowApplication : MonoBehaviour
 			
 			StatusBar.PushMessage("Couldn't connect to sever to check for updates.");
 			m_latestVersionInfo = new LatestVersionInfo(CurrentVersion, null);
-			PopupDialog.GetConfirmPopup("Updates", "No updates found.", "Ok", string.Empty, null);
+			if (!silent) {
+				PopupDialog.GetConfirmPopup("Updates", "No updates found.", "Ok", string.Empty, null);
+			}
 			yield break;
 		}
 		

@@ -157,7 +157,7 @@ public class FlowmapGeneratorInspector : InspectableObject
 		}
 
 		//display bake button when simulating start button when not
-		GUI.enabled = !m_simulator.Simulating;
+		GUI.enabled = !m_simulator.Simulating && enableButtons;
 		if (!string.IsNullOrEmpty(m_simulator.outputFolderPath) && m_simulator.maxSimulationSteps > 0)
 		{
 			if (GUILayout.Button(new GUIContent("Bake"

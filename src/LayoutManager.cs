@@ -72,7 +72,7 @@ public class LayoutManager : MonoBehaviour
 		get
 		{
 			Rect rect = ViewportRect;
-			rect.y = Screen.height - rect.height - mainButtonRibbonHeight - titleMenuHeight;
+			rect.y = Screen.height - rect.height - (displayMainButtonRibbon ? mainButtonRibbonHeight : 0) - titleMenuHeight;
 			return rect;
 		}
 	}

@@ -38,7 +38,7 @@ public class MainButtonRibbon : MonoBehaviour
 
 
         GUILayout.BeginHorizontal(string.Empty, "RibbonSectionBox");
-        GUI.enabled = UndoManager.CanUndo;
+        GUI.enabled = UndoManager.CanUndo && guiEnabled;
         if (GUILayout.Button(new GUIContent("Undo", UndoManager.LastUndoDescription), GUILayout.ExpandWidth(false)))
         {
             UndoManager.UndoLast();

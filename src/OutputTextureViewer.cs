@@ -57,6 +57,7 @@ public class OutputTextureViewer : MonoBehaviour
                 m_flowmapSelected = true;
                 m_fluidSelected = true;
                 m_heightmapSelected = true;
+                GUILayout.EndHorizontal();
                 GUILayout.EndArea();
                 return;
             }
@@ -65,6 +66,7 @@ public class OutputTextureViewer : MonoBehaviour
                 m_flowmapSelected = false;
                 m_fluidSelected = false;
                 m_heightmapSelected = false;
+                GUILayout.EndHorizontal();
                 GUILayout.EndArea();
                 return;
             }

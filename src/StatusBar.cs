@@ -95,7 +95,7 @@ public class StatusBar : MonoBehaviour
 		}
 		else
 		{
-			while (m_messages.Count > 0)
+			if (m_messages.Count > 0)
 			{
 				m_currentInfo			= m_messages.Dequeue();
 				m_messageStartTime		= Time.time;
