@@ -22,7 +22,7 @@ public class LayoutManager : MonoBehaviour
 
 	[SerializeField] private float mainButtonRibbonHeight = 56.0f;
 	[SerializeField] private bool displayMainButtonRibbon = true;
-	public Rect MainButtomRibbonPosition
+	public Rect MainButtonRibbonPosition
 	{
 		get { return new Rect(0, titleMenuHeight, Screen.width, mainButtonRibbonHeight); }
 	}
@@ -168,9 +168,9 @@ public class LayoutManager : MonoBehaviour
 		get
 		{
 			float width = Mathf.Min(Screen.width - 32, 800);
-			float height = Mathf.Min(Screen.height - TitleMenuPosition.height - MainButtomRibbonPosition.height -
+			float height = Mathf.Min(Screen.height - TitleMenuPosition.height - MainButtonRibbonPosition.height -
 				StatusBarPosition.height - 32.0f, 600);
-			return new Rect(Screen.width / 2 - width / 2, TitleMenuPosition.height + MainButtomRibbonPosition.height + 32.0f,
+			return new Rect(Screen.width / 2 - width / 2, TitleMenuPosition.height + MainButtonRibbonPosition.height + 32.0f,
 				width, height);
 		}
 	}

@@ -8,8 +8,8 @@ public class MainButtonRibbon : MonoBehaviour
         GUI.depth = -10;
         var guiEnabled = FlowApplication.LayoutManager.ActiveWindow == LayoutManager.ActiveWindowTypes.Main;
 
-        GUI.Box(FlowApplication.LayoutManager.MainButtomRibbonPosition, string.Empty, "BoxSquare");
-        GUILayout.BeginArea(FlowApplication.LayoutManager.MainButtomRibbonPosition);
+        GUI.Box(FlowApplication.LayoutManager.MainButtonRibbonPosition, string.Empty, "BoxSquare");
+        GUILayout.BeginArea(FlowApplication.LayoutManager.MainButtonRibbonPosition);
 
         GUILayout.BeginHorizontal();
         GUI.enabled = guiEnabled;
