@@ -311,7 +311,7 @@ public class Inspector : MonoBehaviour
 	{
 		SerializableObject previousObject = RuntimeObjectSelection.ActiveObject.GetComponent<SerializableObject>();
 
-		SerializableObjectData previousState = previousObject.GetComponent<SerializableObject>().GetSerializedData();
+		SerializableObjectData previousState = previousObject.GetSerializedData();
 
 		UndoManager.PushUndo(new UndoCommand(() => {
 			previousObject.Deserialize(previousState);
@@ -535,11 +535,11 @@ public class Inspector : MonoBehaviour
 		return intValue;
 	}
 
-	public static Vector2 EditorVector2Field(string label, string tooltop, Vector2 vector2Value)
+	public static Vector2 EditorVector2Field(string label, string tooltip, Vector2 vector2Value)
 	{
 		Vector2 prevVector = vector2Value;
 
-		GUILayout.Label(new GUIContent(label, tooltop), GUILayout.Width(editorLabelWidth));
+		GUILayout.Label(new GUIContent(label, tooltip), GUILayout.Width(editorLabelWidth));
 
 		GUILayout.BeginHorizontal();
 		GUILayout.Space(12.0f);
