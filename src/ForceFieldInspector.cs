@@ -4,13 +4,13 @@ public class ForceFieldInspector : SimulationFieldInspector
 {
 	protected override void ExtraGUI()
 	{
-		FlowForceField emitter = GetComponent<FlowForceField>();
+		FlowForceField forceField = GetComponent<FlowForceField>();
 
-		Flowmap.FluidForce eol = emitter.force;
-		emitter.force = (Flowmap.FluidForce)Inspector.EditorEnumDropdown(emitter.force, "Force", "Force");
-		if (eol != emitter.force)
+		Flowmap.FluidForce oldForce = forceField.force;
+		forceField.force = (Flowmap.FluidForce)Inspector.EditorEnumDropdown(forceField.force, "Force", "Force");
+		if (oldForce != forceField.force)
 		{
-			emitter.UpdateVectorTexture();
+			forceField.UpdateVectorTexture();
 		}
 	}
 }

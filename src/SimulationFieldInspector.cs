@@ -10,11 +10,11 @@ public class SimulationFieldInspector : InspectableObject
 			, "InspectorSectionBox"
 			, GUILayout.ExpandWidth(false));
 
-		FlowSimulationField emitter = GetComponent<FlowSimulationField>();
+		FlowSimulationField field = GetComponent<FlowSimulationField>();
 		SimulationFieldSerializer serializer = GetComponent<SimulationFieldSerializer>();
 
-		emitter.strength = Inspector.EditorFloatField("Strength"
-			, emitter.strength);
+		field.strength = Inspector.EditorFloatField("Strength"
+			, field.strength);
 
 
 		serializer.falloffTextureAsset = Inspector.EditorTextureField("Falloff"
@@ -40,7 +40,7 @@ public class SimulationFieldInspector : InspectableObject
 		}
 
 		//update texture
-		emitter.falloffTexture = (serializer.falloffTextureAsset != null) ? (serializer.falloffTextureAsset.Texture as Texture2D) : null;
+		field.falloffTexture = (serializer.falloffTextureAsset != null) ? (serializer.falloffTextureAsset.Texture as Texture2D) : null;
 
 		SelectableObject so = GetComponent<SelectableObject>();
 
