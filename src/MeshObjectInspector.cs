@@ -10,7 +10,6 @@ public class MeshObjectInspector : InspectableObject
 			, GUILayout.ExpandWidth(false));
 
 		MeshObjectSerializer meshObjectSerializer = GetComponent<MeshObjectSerializer>();
-		MeshAsset oldmesh = meshObjectSerializer.meshAsset;
 
 		//toggle to exclude this mesh from the heightmap
 		meshObjectSerializer.excludeFromHeightmap = Inspector.EditorToggleField("Exclude From Heightmap"
