@@ -219,7 +219,7 @@ public class TextureLibrary : MonoBehaviour
         else
         {
             // We're reimporting
-            bool isNew = false;
+            bool replaced = false;
             for(int i=0;i<m_loadedTextures.Count;i++)
             {
                 if(m_loadedTextures[i].Guid == guid)
@@ -230,14 +230,14 @@ public class TextureLibrary : MonoBehaviour
                     // entry.
                     m_loadedTextures[i] = new TextureAsset(guid, m_loadedTextures[i].Name, path, texture);
                     OnReimported(m_loadedTextures[i], oldAsset);
-                    isNew = true;
+                    replaced = true;
                     break;
                 }   
             }
 
-            // isNew is set only when a matching entry was replaced; when none matched, as when
-            // restoring a project, the entry is appended with the given guid kept.
-            if(!isNew)
+            // When no entry matched, as when restoring a project, the entry is appended with the
+            // given guid kept.
+            if(!replaced)
             {
                 m_loadedTextures.Add(new TextureAsset(guid, name, path, texture));
             }
@@ -263,7 +263,7 @@ public class TextureLibrary : MonoBehaviour
             texture.name = name;
             texture.wrapMode = TextureWrapMode.Repeat;
 
-            bool wasModify = false;
+            bool replaced = false;
             // Unlike ImportTexture, a replacement here takes the passed name, and a null guid is
             // treated like an empty one.
             if(!string.IsNullOrEmpty(guid))
@@ -275,13 +275,13 @@ public class TextureLibrary : MonoBehaviour
                         TextureAsset oldAsset = m_loadedTextures[i];
                         m_loadedTextures[i] = new TextureAsset(guid, name, path, texture, width, height, byteOrder);
                         OnReimported(m_loadedTextures[i], oldAsset);
-                        wasModify = true;
+                        replaced = true;
                         break;
                     }
                 }
             }
 
-            if(!wasModify)
+            if(!replaced)
             {
                 if(string.IsNullOrEmpty(guid))
                 {
