@@ -243,8 +243,8 @@ public class FlowmapObjectFactory : MonoBehaviour
 		
 		go.AddComponent<FlowmapGenerator>();
 		FlowmapGeneratorInspector inspector = go.AddComponent<FlowmapGeneratorInspector>();
-		ShallowWaterSimulator autoAssign = go.AddComponent<ShallowWaterSimulator>();
-		FlowmapGeneratorGizmos cellSizeGizmo = go.AddComponent<FlowmapGeneratorGizmos>();
+		ShallowWaterSimulator simulator = go.AddComponent<ShallowWaterSimulator>();
+		FlowmapGeneratorGizmos generatorGizmos = go.AddComponent<FlowmapGeneratorGizmos>();
 		
 		FlowmapGenerator generator = go.GetComponent<FlowmapGenerator>();
 		generator.Dimensions = new Vector2(10f, 10f);
@@ -258,13 +258,13 @@ public class FlowmapObjectFactory : MonoBehaviour
 		inspector.PreviewPlane = previewPlane;
 		// Every preset material on the preview plane is listed, not just the active one, so the
 		// simulator writes its outputs to whichever preset is shown.
-		autoAssign.assignFlowmapToMaterials = new Material[previewPlane.Materials.Length];
-		for (int i = 0; i < autoAssign.assignFlowmapToMaterials.Length; ++i) {
-			autoAssign.assignFlowmapToMaterials[i] = previewPlane.Materials[i];
+		simulator.assignFlowmapToMaterials = new Material[previewPlane.Materials.Length];
+		for (int i = 0; i < simulator.assignFlowmapToMaterials.Length; ++i) {
+			simulator.assignFlowmapToMaterials[i] = previewPlane.Materials[i];
 		}
-		autoAssign.assignFlowmap = true;
-		autoAssign.assignHeightAndFluid = true;
-		autoAssign.assignUVScaleTransform = true;
+		simulator.assignFlowmap = true;
+		simulator.assignHeightAndFluid = true;
+		simulator.assignUVScaleTransform = true;
 		
 		selectable.gizmo = GetGizmo(Instance.flowmapGeneratorGizmoIcon, go);
 		
@@ -278,7 +278,7 @@ public class FlowmapObjectFactory : MonoBehaviour
 			generator.AddSimulationField(field);
 		}
 		
-		cellSizeGizmo.Init();
+		generatorGizmos.Init();
 		
 		UndoManager.PushUndo(new UndoCommand(() => Object.Destroy(go), "Create Generator"));
 		
@@ -333,8 +333,8 @@ public class FlowmapObjectFactory : MonoBehaviour
 		MeshRenderer renderer = go.AddComponent<MeshRenderer>();
 		renderer.material = Instance.defaultMeshMaterial;
 		
-		SelectableMesh selectableBrush = go.AddComponent<SelectableMesh>();
-		selectableBrush.icon = Instance.meshIcon;
+		SelectableMesh selectable = go.AddComponent<SelectableMesh>();
+		selectable.icon = Instance.meshIcon;
 		
 		go.AddComponent<MeshObjectInspector>();
 		
