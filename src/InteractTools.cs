@@ -140,28 +140,28 @@ public class InteractTools : MonoBehaviour
                 m_scaleBoundsWidget.gameObject.SetActive(false);
                 break;
             case InteractTool.Move:
-                m_moveWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null ? true : false);
+                m_moveWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null);
                 m_rotateWidget.gameObject.SetActive(false);
                 m_scaleWidget.gameObject.SetActive(false);
                 m_scaleBoundsWidget.gameObject.SetActive(false);
                 break;
             case InteractTool.Rotate:
                 m_moveWidget.gameObject.SetActive(false);
-                m_rotateWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null ? true : false);
+                m_rotateWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null);
                 m_scaleWidget.gameObject.SetActive(false);
                 m_scaleBoundsWidget.gameObject.SetActive(false);
                 break;
             case InteractTool.Scale:
                 m_moveWidget.gameObject.SetActive(false);
                 m_rotateWidget.gameObject.SetActive(false);
-                m_scaleWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null ? true : false);
+                m_scaleWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null);
                 m_scaleBoundsWidget.gameObject.SetActive(false);
                 break;
             case InteractTool.ScaleBounds:
                 m_moveWidget.gameObject.SetActive(false);
                 m_rotateWidget.gameObject.SetActive(false);
                 m_scaleWidget.gameObject.SetActive(false);
-                m_scaleBoundsWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null ? true : false);
+                m_scaleBoundsWidget.gameObject.SetActive(RuntimeObjectSelection.ActiveObject != null);
                 break;
         }
     }

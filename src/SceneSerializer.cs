@@ -133,10 +133,9 @@ public class SceneSerializer : MonoBehaviour
     formatter.Binder = new SceneFileBinder();
 
     m_serializableObjects.Clear();
-    SceneData sceneData = null;
 
     // serializable objects
-    sceneData = (SceneData)formatter.Deserialize(stream);
+    SceneData sceneData = (SceneData)formatter.Deserialize(stream);
     stream.Close();
 
     // Deserialize files
@@ -153,7 +152,7 @@ public class SceneSerializer : MonoBehaviour
     for(int i = 0; i < sceneData.serializableObjects.Length; i++)
     {
       FlowmapObjectFactory.CreateSerializedObject(sceneData.serializableObjects[i]);
-      StatusBar.SetProgress(0.2f + (float)i / (float)sceneData.serializableObjects.Length *  0.8f);
+      StatusBar.SetProgress(0.2f + (float)i / sceneData.serializableObjects.Length *  0.8f);
       yield return null;
     }
     
