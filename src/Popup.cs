@@ -39,14 +39,14 @@ public class Popup
 
         if (showList)
         {
-            var guis = new string[list.Length];
+            var labels = new string[list.Length];
             for (var i = 0; i < list.Length; i++)
             {
-                guis[i] = list[i].ToString();
+                labels[i] = list[i].ToString();
             }
             var listRect = new Rect(position.x, position.y, position.width, list.Length * 20);
             GUI.Box(listRect, string.Empty, boxStyle);
-            listEntry = GUI.SelectionGrid(listRect, listEntry, guis, 1, listStyle);
+            listEntry = GUI.SelectionGrid(listRect, listEntry, labels, 1, listStyle);
         }
         if (done)
         {

@@ -375,12 +375,12 @@ public class SaveableObject : MonoBehaviour
 					}
 					else
 					{
-						string[] missingList = new string[go.Length];
+						string[] guidList = new string[go.Length];
 						for (int i = 0; i < go.Length; i++)
 						{
 							if (go[i] == null)
 							{
-								missingList[i] = string.Empty;
+								guidList[i] = string.Empty;
 								continue;
 							}
 							SaveableObject o = go[i].GetComponent<SaveableObject>();
@@ -389,9 +389,9 @@ public class SaveableObject : MonoBehaviour
 								Debug.LogWarning("No SaveableObject found on: " + c.name);
 								return null;
 							}
-							missingList[i] = o.Guid;
+							guidList[i] = o.Guid;
 						}
-						saveableData.AddData(data.component + "." + data.name, missingList);
+						saveableData.AddData(data.component + "." + data.name, guidList);
 					}
 				}
 				else if (memberType.IsSubclassOf(typeof(Component)) || memberType.IsSubclassOf(typeof(MonoBehaviour)))
@@ -405,15 +405,15 @@ public class SaveableObject : MonoBehaviour
 					}
 					else
 					{
-						string[,] missingList = new string[comp.Length, 2];
+						string[,] guidList = new string[comp.Length, 2];
 
 						for (int i = 0; i < comp.Length; i++)
 						{
 							if (comp[i] == null)
 							{
-								missingList[i, 0] = string.Empty;
-								missingList[i, 0] = string.Empty;
-								saveableData.AddData(data.component + "." + data.name, missingList);
+								guidList[i, 0] = string.Empty;
+								guidList[i, 0] = string.Empty;
+								saveableData.AddData(data.component + "." + data.name, guidList);
 								continue;
 							}
 
@@ -430,10 +430,10 @@ public class SaveableObject : MonoBehaviour
 								Debug.LogWarning("No SaveableObject found on: " + comp[i].name);
 								return null;
 							}
-							missingList[i, 0] = o.Guid;
-							missingList[i, 1] = memberType.ToString();
+							guidList[i, 0] = o.Guid;
+							guidList[i, 1] = memberType.ToString();
 						}
-						saveableData.AddData(data.component + "." + data.name, missingList);
+						saveableData.AddData(data.component + "." + data.name, guidList);
 					}
 				}
 				else if (memberType.ToString() == "UnityEngine.Color")

@@ -10,10 +10,10 @@ public class SaveableObjectManager : MonoBehaviour
     {
       if(_instance == null)
       {
-        GameObject sceneSerializerGO = GameObject.Find("SaveableObjectManager");
-        if(!sceneSerializerGO)
+        GameObject saveableObjectManagerGO = GameObject.Find("SaveableObjectManager");
+        if(!saveableObjectManagerGO)
           return null;
-        _instance = sceneSerializerGO.GetComponent<SaveableObjectManager>();
+        _instance = saveableObjectManagerGO.GetComponent<SaveableObjectManager>();
       }
       return _instance;
     }
