@@ -1,4 +1,4 @@
-// Files through the player: mesh import (job 7, issue 6), the file browser (issue 5), the texture
+// Files through the player: mesh import (job 7), the file browser, the texture
 // browser (job 13) and scene files (job 14). Every file is made at run time in the session's folder.
 using System.IO;
 using System.Linq;

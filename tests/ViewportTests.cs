@@ -1,4 +1,4 @@
-// Jobs 16 (selection), 17 (transform tools) and 18 (scene camera, issue 7), through the player's
+// Jobs 16 (selection), 17 (transform tools) and 18 (scene camera), through the player's
 // typed mouse and key commands on the scene view.
 using System.Globalization;
 using System.IO;
@@ -226,7 +226,7 @@ public class ViewportTests
 	}
 
 	[Fact]
-	public void AltLeftDragOrbitsInTheMainWindowOnlyIssue7()
+	public void AltLeftDragOrbitsInTheMainWindowOnly()
 	{
 		using var s = ThreeObjects(out var generator, out var add, out var force);
 		Transform camera = RuntimeSceneCameraController.SceneCamera.transform;
