@@ -256,6 +256,11 @@ public class SaveableObject : MonoBehaviour
 		return assembly.GetType( TypeName );
 	}
 
+	private static bool IsList(Type type)
+	{
+		return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+	}
+
 	private static object GetMemberValue(System.Reflection.MemberInfo memberInfo, object obj)
 	{
 		object value = null;
@@ -264,8 +269,7 @@ public class SaveableObject : MonoBehaviour
 			case System.Reflection.MemberTypes.Field:
 				value = (memberInfo as FieldInfo).GetValue(obj);
 				// A List<> field is handed on as an array of its elements, so it is saved like one.
-				if (value is System.Collections.ICollection && (memberInfo as FieldInfo).FieldType.IsGenericType &&
-					(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
+				if (value is System.Collections.ICollection && IsList((memberInfo as FieldInfo).FieldType))
 				{
 					Array array = Array.CreateInstance((memberInfo as FieldInfo).FieldType.GetGenericArguments()[0], ((System.Collections.ICollection)value).Count);
 					((System.Collections.ICollection)value).CopyTo(array, 0);
@@ -285,8 +289,7 @@ public class SaveableObject : MonoBehaviour
 		{
 			case System.Reflection.MemberTypes.Field:
 				// A List<> field takes back the array of elements that it was saved as.
-				if (val is Array && (memberInfo as FieldInfo).FieldType.IsGenericType &&
-					(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
+				if (val is Array && IsList((memberInfo as FieldInfo).FieldType))
 				{
 					val = Activator.CreateInstance((memberInfo as FieldInfo).FieldType, new object[] { val });
 				}
@@ -334,8 +337,7 @@ public class SaveableObject : MonoBehaviour
 					else
 					{
 						// A List<> field is saved like an array of its element type.
-						if ((memberInfo as FieldInfo).FieldType.IsGenericType &&
-							(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
+						if (IsList((memberInfo as FieldInfo).FieldType))
 						{
 							memberType = (memberInfo as FieldInfo).FieldType.GetGenericArguments()[0];
 							isArray = true;
@@ -647,8 +649,7 @@ public class SaveableObject : MonoBehaviour
 					else
 					{
 						// A List<> field was saved like an array of its element type.
-						if ((memberInfo as FieldInfo).FieldType.IsGenericType &&
-							(memberInfo as FieldInfo).FieldType.GetGenericTypeDefinition() == typeof(List<>))
+						if (IsList((memberInfo as FieldInfo).FieldType))
 						{
 							memberType = (memberInfo as FieldInfo).FieldType.GetGenericArguments()[0];
 							isArray = true;
